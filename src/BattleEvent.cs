@@ -1262,7 +1262,7 @@ public class BattleEvent : MonoBehaviour
             }
             // The sound is chosen after the attack resolves, because it depends on whether it was
             // avoided.
-            se = (isAvoidEnemyAttack) ? SoundManager.SE.Monster_Avoid : SoundManager.SE.Monster_Bleed;
+            se = (isAvoidEnemyAttack) ? SoundManager.SE.AttackMiss : SoundManager.SE.Monster_Cut;
         }
         else if (isHitPercent(_MonsterData.Actrate07) && !playerData.IsStone)
         {
@@ -1290,7 +1290,7 @@ public class BattleEvent : MonoBehaviour
                     }
                 }
             }
-            se = (isAvoidEnemyAttack) ? SoundManager.SE.Monster_Avoid : SoundManager.SE.Monster_Stone;
+            se = (isAvoidEnemyAttack) ? SoundManager.SE.AttackMiss : SoundManager.SE.Monster_Stone;
         }
         else if (isHitPercent(_MonsterData.Actrate06) && !playerData.IsParalysis)
         {
@@ -1308,7 +1308,7 @@ public class BattleEvent : MonoBehaviour
                     playerData.SetParalysis();
                 }
             }
-            se = (isAvoidEnemyAttack) ? SoundManager.SE.Monster_Avoid : SoundManager.SE.Monster_palaly;
+            se = (isAvoidEnemyAttack) ? SoundManager.SE.AttackMiss : SoundManager.SE.Monster_palaly;
         }
         else if (isHitPercent(_MonsterData.Actrate05) && !playerData.IsPoison)
         {
@@ -1326,7 +1326,7 @@ public class BattleEvent : MonoBehaviour
                     playerData.SetPoison();
                 }
             }
-            se = (isAvoidEnemyAttack) ? SoundManager.SE.Monster_Avoid : SoundManager.SE.Monster_Poison;
+            se = (isAvoidEnemyAttack) ? SoundManager.SE.AttackMiss : SoundManager.SE.Monster_Poison;
         }
         else if (isHitPercent(_MonsterData.Actrate04) && !_MonsterData.IsHpFull())
         {
@@ -1345,7 +1345,7 @@ public class BattleEvent : MonoBehaviour
             msg1 = StringData.Get(Str.BE_FMT_MONSTER_SPELL);
             // Magic attacks are reduced by a quarter of the player's magic rather than by defense.
             msg2 = EnemyAttackToPlayer(_MonsterData.Monstermag, _PlayerStatus.MagTotal / 4);
-            se = (isAvoidEnemyAttack) ? SoundManager.SE.Monster_Avoid : SoundManager.SE.Monster_Magic;
+            se = (isAvoidEnemyAttack) ? SoundManager.SE.AttackMiss : SoundManager.SE.MonsterSpell;
         }
         else if (isHitPercent(_MonsterData.Actrate02))
         {
@@ -1353,7 +1353,7 @@ public class BattleEvent : MonoBehaviour
             msg1 = StringData.Get(Str.BE_FMT_MONSTER_ATTACK_CRITICAL);
             // Critical hits count only a quarter of defense, against half for a normal attack.
             msg2 = EnemyAttackToPlayer(_MonsterData.Monsteratk, _PlayerStatus.DefTotal / 4);
-            se = (isAvoidEnemyAttack) ? SoundManager.SE.Monster_Avoid : SoundManager.SE.MonsterAttack;
+            se = (isAvoidEnemyAttack) ? SoundManager.SE.AttackMiss : SoundManager.SE.MonsterAttack;
         }
         else if (isHitPercent(_MonsterData.Actrate01))
         {
@@ -1367,7 +1367,7 @@ public class BattleEvent : MonoBehaviour
             // 通常攻撃
             msg1 = StringData.Get(Str.BE_FMT_ATTACK);
             msg2 = EnemyAttackToPlayer(_MonsterData.Monsteratk, _PlayerStatus.DefTotal / 2);
-            se = (isAvoidEnemyAttack) ? SoundManager.SE.Monster_Avoid : SoundManager.SE.MonsterAttack;
+            se = (isAvoidEnemyAttack) ? SoundManager.SE.AttackMiss : SoundManager.SE.MonsterAttack;
         }
 
         soundManager.PlaySE(se);
@@ -1428,7 +1428,7 @@ public class BattleEvent : MonoBehaviour
         SoundManager.BGM bgm = SoundManager.BGM.Battle;
         if (IsBossBattle())
         {
-            bgm = SoundManager.BGM.Boss;
+            bgm = SoundManager.BGM.BossBattle;
         }
 
         if (GetBossNumber() == 7)

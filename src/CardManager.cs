@@ -883,7 +883,7 @@ public class CardManager : MonoBehaviour
     {
         // The left battle button stays disabled for the whole animation so a second shuffle cannot
         // start.
-        var btn = BattleEvent.GetInstance().BattleButton_L.GetComponent<Button>();
+        var btn = BattleEvent.GetInstance().BattleButton_L.GetComponent<UnityEngine.UI.Button>();
         btn.interactable = false;
         float orgScaleScreenX = GetCardScreenTransform(0).localScale.x;
         // Scale steps are split evenly over countCardRotete frames, and the last frame snaps to

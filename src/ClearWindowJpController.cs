@@ -83,11 +83,11 @@ public class ClearWindowJpController : MonoBehaviour {
 
     // アイテムボタン
     [SerializeField]
-    private Button buttonItem;
+    private UnityEngine.UI.Button buttonItem;
 
     // ステータスボタン
     [SerializeField]
-    private Button buttonStatus;
+    private UnityEngine.UI.Button buttonStatus;
 
     
     // 結果表示の色(成功)
@@ -655,7 +655,7 @@ public class ClearWindowJpController : MonoBehaviour {
     // ボタンのアクション差し替え.
     private void ReplaceButtonOnClick(GameObject buttonObject, UnityEngine.Events.UnityAction onClick) {
         // ボタンのアクションを削除
-        Button button = buttonObject.GetComponent<Button>();
+        UnityEngine.UI.Button button = buttonObject.GetComponent<UnityEngine.UI.Button>();
         // Turns off only the first listener set in the Inspector; any other persistent listeners
         // still fire.
         button.onClick.SetPersistentListenerState(0, UnityEngine.Events.UnityEventCallState.Off);

@@ -24,9 +24,9 @@ public class EquipWindowController : MonoBehaviour
     private Text textItemDescription;       //アイテム説明文テキスト
 
     [SerializeField]
-    private Button buttonEquip;             //装備ボタン
+    private UnityEngine.UI.Button buttonEquip;             //装備ボタン
     [SerializeField]
-    private Button buttonDrop;              //捨てるボタン
+    private UnityEngine.UI.Button buttonDrop;              //捨てるボタン
 
     [SerializeField]
     private Text textButtonEquip;           //装備ボタンテキスト

@@ -20,9 +20,9 @@ public class ItemWindowController : MonoBehaviour
     [SerializeField]
     private Text textItemDescription;
     [SerializeField]
-    private Button buttonUse;
+    private UnityEngine.UI.Button buttonUse;
     [SerializeField]
-    private Button buttonDrop;
+    private UnityEngine.UI.Button buttonDrop;
     [SerializeField]
     private Text textButtonUse;
     [SerializeField]

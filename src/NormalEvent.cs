@@ -502,7 +502,7 @@ public class NormalEvent : MonoBehaviour
 	/// </summary>
 	public void GetNormalMode(bool isNoMessage = false)
 	{
-        this.soundManager.PlayBGM(playerData.IsJapanStage() ? SoundManager.BGM.Kaidanken : SoundManager.BGM.StageSelect, false);
+        this.soundManager.PlayBGM(playerData.IsJapanStage() ? SoundManager.BGM.Dungeon_J : SoundManager.BGM.Dungeon, false);
 
 		//-- 他のイベントのイメージを全て削除 --//
 		CardManager.GetInstance().SetEnableCard(false);
@@ -917,7 +917,7 @@ public class NormalEvent : MonoBehaviour
 
         if (_TutorialController.IsSwitchToTutorial())
         {
-            if (_TutorialController.phase != TutorialController.TutorialPhase.NotPlayed)
+            if (_TutorialController.phase != TutorialController.Phase.None)
                 _TutorialController.InitCommon();
 
             _TutorialController.Play();

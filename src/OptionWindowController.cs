@@ -351,7 +351,7 @@ public class OptionWindowController : MonoBehaviour
 
         // On a failed restore, no failure reason is used; a single generic error string is shown
         // instead.
-        if (type == Purchaser.Type.Restore)
+        if (type == Purchaser.Type.None)
         {
             // リストアの成否
             if (!isSuccess)

@@ -23,7 +23,7 @@ public class TitleManager : MonoBehaviour {
     [SerializeField] InputField inputField;     // 名前入力フィールド
     [SerializeField] Text textNameEntryTitle;       // 名前入力タイトルテキスト
     [SerializeField] Text textNameEntryDesc;        // 名前入力ディスクリプションテキスト
-    [SerializeField] Button NameEntryButton;        // 名前入力ボタン
+    [SerializeField] UnityEngine.UI.Button NameEntryButton;        // 名前入力ボタン
     [SerializeField] Text NameEntryButtonText;     // 名前入力ボタンのテキスト
     [SerializeField] GameObject BetaPlayerReset;    // ベータプレイ朝の画面
     [SerializeField] GameObject ChallengeJapanStage;// 日本の挑戦モード確認画面

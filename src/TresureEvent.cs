@@ -505,7 +505,7 @@ public class TresureEvent : MonoBehaviour
             bool jp = playerData.IsJapanStage();
 			bool poison = Probability.DetectFromPercent(jp ? percentTrapPoisonJp : percentTrapPoison);
 			var anim = poison ? PoisonAnim : BombAnim;
-			var se = poison ? SoundManager.SE.Poinson : SoundManager.SE.Bomb_MagicA;
+			var se = poison ? SoundManager.SE.Monster_Poison : SoundManager.SE.TresureBomb;
 			string msg = poison ? StringData.Get(Str.TE_POISONED) : StringData.Get(Str.TE_EXPLOSION);
             
 			Debug.Log("解除失敗、爆発");

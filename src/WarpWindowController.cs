@@ -180,7 +180,7 @@ public class WarpWindowController : MonoBehaviour
     {
         text.color = isEnable ? colorNormal : colorDisable;
         if (text == WarpButtonText) text.color = isEnable ? colorNormalWarpButton : colorDisable;
-        buttonObject.GetComponent<Button>().interactable = isEnable;
+        buttonObject.GetComponent<UnityEngine.UI.Button>().interactable = isEnable;
     }
 
     private void Awake()
@@ -240,7 +240,7 @@ public class WarpWindowController : MonoBehaviour
     {
         foreach (Text t in listText)
         {
-            if (t.transform.parent.GetComponent<Button>().interactable)
+            if (t.transform.parent.GetComponent<UnityEngine.UI.Button>().interactable)
             {
                 t.color = (t == textSelect) ? colorSelect : colorNormal;
             }

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Data/StageData の表（ステージ情報）
+/// </summary>
+public class Entity_StageData : ScriptableObject
+{
+    public List<Sheet> sheets = new List<Sheet>();
+
+    [System.SerializableAttribute]
+    public class Sheet
+    {
+        public string name = string.Empty;
+        public List<Param> list = new List<Param>();
+    }
+
+    /// <summary>
+    /// Data/StageData の1行（ステージ情報）
+    /// </summary>
+    [System.SerializableAttribute]
+    public class Param
+    {
+        public int Id;
+        public string Name;
+        public int Length;
+        public int Boss1Length;
+        public int Boss2Length;
+        public int Boss3Length;
+        public int Boss4Length;
+        public int Boss5Length;
+        public int ShopItemRareLv;
+        public string NoEventMessage;
+        public string NameEn;
+        public string NoEventMessageEn;
+    }
+}
