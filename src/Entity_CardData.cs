@@ -1,20 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
 /// Data/CardData の表（カード情報）
 /// </summary>
-public class Entity_CardData : ScriptableObject
+public class Entity_CardData : EntityTable<Entity_CardData.Param>
 {
-    public List<Sheet> sheets = new List<Sheet>();
-
-    [System.SerializableAttribute]
-    public class Sheet
-    {
-        public string name = string.Empty;
-        public List<Param> list = new List<Param>();
-    }
-
     /// <summary>
     /// Data/CardData の1行（カード情報）
     /// </summary>

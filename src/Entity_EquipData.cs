@@ -1,20 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
 /// Data/EquipData の表（武具情報）
 /// </summary>
-public class Entity_EquipData : ScriptableObject
+public class Entity_EquipData : EntityTable<Entity_EquipData.Param>
 {
-    public List<Sheet> sheets = new List<Sheet>();
-
-    [System.SerializableAttribute]
-    public class Sheet
-    {
-        public string name = string.Empty;
-        public List<Param> list = new List<Param>();
-    }
-
     /// <summary>
     /// Data/EquipData の1行（武具情報）
     /// </summary>

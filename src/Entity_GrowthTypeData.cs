@@ -1,20 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
 /// Data/GrowthTypeData の表（成長タイプ）
 /// </summary>
-public class Entity_GrowthTypeData : ScriptableObject
+public class Entity_GrowthTypeData : EntityTable<Entity_GrowthTypeData.Param>
 {
-    public List<Sheet> sheets = new List<Sheet>();
-
-    [System.SerializableAttribute]
-    public class Sheet
-    {
-        public string name = string.Empty;
-        public List<Param> list = new List<Param>();
-    }
-
     /// <summary>
     /// Data/GrowthTypeData の1行（成長タイプ）
     /// </summary>

@@ -1,20 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
 /// Data/ItemData の表（アイテム情報）
 /// </summary>
-public class Entity_ItemData : ScriptableObject
+public class Entity_ItemData : EntityTable<Entity_ItemData.Param>
 {
-    public List<Sheet> sheets = new List<Sheet>();
-
-    [System.SerializableAttribute]
-    public class Sheet
-    {
-        public string name = string.Empty;
-        public List<Param> list = new List<Param>();
-    }
-
     /// <summary>
     /// Data/ItemData の1行（アイテム情報）
     /// </summary>

@@ -1,20 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
 /// Data/MonsterData の表（モンスター情報）
 /// </summary>
-public class Entity_MonsterData : ScriptableObject
+public class Entity_MonsterData : EntityTable<Entity_MonsterData.Param>
 {
-    public List<Sheet> sheets = new List<Sheet>();
-
-    [System.SerializableAttribute]
-    public class Sheet
-    {
-        public string name = string.Empty;
-        public List<Param> list = new List<Param>();
-    }
-
     /// <summary>
     /// Data/MonsterData の1行（モンスター情報）
     /// </summary>

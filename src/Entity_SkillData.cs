@@ -1,20 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
 /// Data/SkillData の表（スキル情報）
 /// </summary>
-public class Entity_SkillData : ScriptableObject
+public class Entity_SkillData : EntityTable<Entity_SkillData.Param>
 {
-    public List<Sheet> sheets = new List<Sheet>();
-
-    [System.SerializableAttribute]
-    public class Sheet
-    {
-        public string name = string.Empty;
-        public List<Param> list = new List<Param>();
-    }
-
     /// <summary>
     /// Data/SkillData の1行（スキル情報）
     /// </summary>

@@ -1,20 +1,8 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 /// <summary>
 /// Data/StageData の表（ステージ情報）
 /// </summary>
-public class Entity_StageData : ScriptableObject
+public class Entity_StageData : EntityTable<Entity_StageData.Param>
 {
-    public List<Sheet> sheets = new List<Sheet>();
-
-    [System.SerializableAttribute]
-    public class Sheet
-    {
-        public string name = string.Empty;
-        public List<Param> list = new List<Param>();
-    }
-
     /// <summary>
     /// Data/StageData の1行（ステージ情報）
     /// </summary>
