@@ -302,7 +302,7 @@ public class TitleManager : MonoBehaviour {
                 if (stageNumber == 8) {
                     SceneFadeManager.GetInstance().MoveScene(SCENE_JAPAN_TITLE);
                 } else {
-                    MoveScene();
+                    SceneFadeManager.GetInstance().MoveScene(SCENE_GAME);
                 }
                 // The challenge path returns here, so SetStartStage and the MoveScene at the end
                 // do not run for challenge stages.
