@@ -2,7 +2,7 @@ using System;
 using System.Text;
 
 /// <summary>
-/// The start: `dotnet run --project host -- [--save DIR] [--seed N]` builds TitleScene, prints the screen,
+/// The start: `dotnet run --project host -- [--save DIR] [--seed N] [--beta 0]` builds TitleScene, prints the screen,
 /// then carries out the commands read from standard input, one a line, until its end.
 /// </summary>
 public static class Program
@@ -17,7 +17,8 @@ public static class Program
             {
                 case "--save": save = args[i + 1]; break;
                 case "--seed": seed = int.Parse(args[i + 1]); break;
-                default: Console.Error.WriteLine("usage: host [--save DIR] [--seed N]"); return 2;
+                case "--beta": SceneBuilder.BetaVersion = args[i + 1] != "0"; break;
+                default: Console.Error.WriteLine("usage: host [--save DIR] [--seed N] [--beta 0]"); return 2;
             }
         }
         Console.OutputEncoding = Encoding.UTF8;

@@ -93,6 +93,7 @@ public partial class SceneBuilder
         GameObject canvas = Named("CanvasTitle", null, false);
         named["canvasTitle"] = canvas;
         TitleManager tm = Add<TitleManager>(canvas);
+        tm.IsBetaVersion = BetaVersion;
         const string T = "TitleManager.";
 
         GameObject first = Named("FirstSelect", canvas, false);
