@@ -112,6 +112,12 @@ public partial class SceneBuilder
         fadeWindow.GetComponent<Image>().color = Color.clear;
         Add<FadeWindowController>(fadeWindow);
         ModalWindows(canvas);
+        // The ad lock screens of the Japan result and of the challenge exit show while their windows are hidden.
+        foreach (System.Type t in new[] { typeof(ClearWindowJpController), typeof(WarpWindowController) })
+        {
+            own[(Find(t), "lockScreenForPurchase")] = Make("lockScreenForPurchase", canvas);
+            own[(Find(t), "lockScreenForPurchase")].AddComponent<Image>();
+        }
         Btn(canvas, "OptionButton", "textButtonOption", "OptionWindowController.OnClickOption");
         GameObject optionScreen = Named("OptionButtonScreen", canvas);
         Blocking.Area[optionScreen] = Blocking.Over(named["OptionButton"]);
@@ -140,6 +146,8 @@ public partial class SceneBuilder
             "ShopWindow", "WarpWindow", "gameOverWindow", "BuyStone", "clearWindow", "clearWindowJp", "StoneAddWindow",
             "optionWindow", "dialogWindow", "nameEntryWindow", "badStatusBasePanel", "ItemConfirmButton_L", "ItemConfirmButton_R",
             "EquipConfirmButton_L", "EquipConfirmButton_R");
+        // The clear window's new-record mark is a fixed label.
+        Set(Add<StringLoad>(named["textNewRecord"], true), "stringId", Str.CWJC_NEW_RECORD);
         foreach (KeyValuePair<(Component, string), GameObject> o in own.Where(o => o.Key.Item2 == "lockScreenForPurchase"))
         {
             Blocking.Full.Add(o.Value);

@@ -434,9 +434,10 @@ public class ClearWindowJpController : MonoBehaviour {
         this.soundManager.StopBGM();
 
         this.EnableLockWindow(true);
+        com.norriria.gameworks.GameAdManager.Instance.ShowVideo(() => OnCallbackInterstitialAd(true), () => OnCallbackInterstitialAd(false));
     }
 
-    // 動画再生終了のコールバック（AdManagerから呼ばれる）
+    // 動画再生終了のコールバック（GameAdManagerから呼ばれる）
     public void OnCallbackInterstitialAd(bool isSuccess) {
         Debug.Log("OnCallbackRewardAd:" + isSuccess);
         // The result is stored before the flag is set, so Update never reads the flag with an old

@@ -422,7 +422,7 @@ public class WarpWindowController : MonoBehaviour
 
         soundManager.StopBGM();
         EnableLockWindow(true);
-        
+        GameAdManager.Instance.ShowVideo(() => OnCallbackInterstitialAd(true), () => OnCallbackInterstitialAd(false));
     }
 
     public void OnCallbackInterstitialAd(bool isSuccess)
