@@ -297,6 +297,10 @@ public partial class SceneBuilder
         Named("textDialogWindow", dialog, false).AddComponent<Text>();
         Btn(dialog, "DialogButtonL", "textDialogButtonL", O + "OnClickDialogButtonL");
         Btn(dialog, "DialogButtonR", "textDialogButtonR", O + "OnClickDialogButtonR");
+        // The reset dialog's fixed labels (nothing in the code writes them).
+        Set(Add<StringLoad>(named["textDialogWindow"], true), "stringId", Str.TM_DIALOG_RESET);
+        Set(Add<StringLoad>(named["textDialogButtonL"], true), "stringId", Str.TM_DIALOG_YES);
+        Set(Add<StringLoad>(named["textDialogButtonR"], true), "stringId", Str.TM_DIALOG_NO);
         GameObject entry = Blocker("nameEntryWindow", holder);
         Named("textNameEntryTitle", entry, false).AddComponent<Text>();
         Named("textNameEntryDesc", entry, false).AddComponent<Text>();

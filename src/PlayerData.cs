@@ -1808,6 +1808,7 @@ public class PlayerData : MonoBehaviour
 
         // 購入履歴は引き継ぐ（仕様）
         var isDeletedAd = instance.IsDeletedAd;
+        var isGrowthBoost = instance.IsGrowthBoost;
         PreviewLabs.PlayerPrefs.DeleteAll();
         PreviewLabs.PlayerPrefs.Save();
         Debug.LogError("PlayerData.ResetAllData: isFlush = true");
@@ -1818,6 +1819,7 @@ public class PlayerData : MonoBehaviour
         instance.AddCrystal(cristarCount);
 
         instance.IsDeletedAd = isDeletedAd;
+        instance.IsGrowthBoost = isGrowthBoost;
         instance.Save(true);
     }
 

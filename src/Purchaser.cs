@@ -15,8 +15,9 @@ public class Purchaser : MonoBehaviour, IStoreListener
     private static IStoreController m_StoreController;
     private static IExtensionProvider m_StoreExtensionProvider;
 
-    private PlayerData playerData;
-    private OnCallbackPurchase callbackPurchase;
+    // The store keeps the first Purchaser as its listener, so the live scene's data and callback are shared.
+    private static PlayerData playerData;
+    private static OnCallbackPurchase callbackPurchase;
 
     [SerializeField]
     private float intervalDebugDelayPurchase = 2f;
@@ -136,6 +137,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
         else
         {
             Debug.Log("RestorePurchases FAIL. Not supported on this platform. Current = " + Application.platform);
+            CallbackResult(Type.None, false);
         }
     }
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)

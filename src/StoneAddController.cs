@@ -1,3 +1,4 @@
+using com.norriria.gameworks;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
@@ -133,6 +134,7 @@ public class StoneAddController : MonoBehaviour
 
     public void OnClickWatchAdMovie()
     {
+        GameAdManager.Instance.ShowVideo(AddCrystalByWatchMovie, () => Debug.Log("OnClickWatchAdMovie: video failed"));
     }
 
     public void AddCrystalByWatchMovie()
