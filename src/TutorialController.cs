@@ -531,6 +531,9 @@ public class TutorialController : MonoBehaviour
         _BattleEvent.Save(true);
 
         playerData.Restore();
+        // Restore writes only to storage; reading it back keeps the Saves below from writing the
+        // tutorial's values over it.
+        playerData.Load();
 
         IsPassed = true;
         playerData.Save(true, true);
