@@ -167,6 +167,12 @@ public partial class SceneBuilder
     {
         GameObject window = Named(kind + "Window", named["CanvasGame"]);
         TController controller = Add<TController>(window);
+        // The scene's text colours: a Color field left unset is transparent.
+        Set(controller, "colorPrice", Color.yellow);
+        if (kind == "Item")
+        {
+            Set(controller, "colorItemName", new Color(1f, 0.8f, 0.4f, 1f));
+        }
         string c = typeof(TController).Name + ".";
         GameObject tab1 = Btn(window, kind + "ChangeButton1", null, "Button.ChangeWindowButton1Click", "ItemWindowController.OnClickItemTab");
         GameObject tab2 = Btn(window, kind + "ChangeButton2", null, "Button.ChangeWindowButton2Click", "EquipWindowController.OnClickItemTab");

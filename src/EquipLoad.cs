@@ -407,6 +407,7 @@ public class EquipLoad : MonoBehaviour
         {
             AddItem(ret);
         }
+        Save();
 
         return ret;
     }

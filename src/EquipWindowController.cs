@@ -287,8 +287,8 @@ public class EquipWindowController : MonoBehaviour
         }
         if(IsShop)
         {
-            // In the shop the main button means sell, which is allowed for any selection.
-            isEnableEquip = true;
+            // In the shop the main button means sell, which is allowed for any filled selection.
+            isEnableEquip = equipSelect.ItemInfo != null;
         }
         if(IsBlacksmith)
         {

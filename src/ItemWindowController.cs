@@ -537,13 +537,14 @@ public class ItemWindowController : MonoBehaviour
     // アイテム使用：ランダム
     private IEnumerator UseItemRandomBox(ItemData itemData, string msg1)
     {
-        // Input stays blocked from the message until the outcome is shown, and is turned back on
-        // at the end.
+        // Input stays blocked from the message until the outcome is shown; in battle the
+        // outcome's close blocks it again until the turn passes.
         this.battleEvent._NormalEvent.DisableInput();
 
         this.ShowMessage(msg1, itemData.ItemComment2);
 
         yield return new WaitForSeconds(this.intervalCloseWindowInBattle);
+        this.battleEvent._NormalEvent.EnableInput(false);
 
         // The integer Range excludes its upper bound, so this gives 0, 1 or 2 with equal chance.
         var type = UnityEngine.Random.Range(0, 3);
@@ -583,8 +584,6 @@ public class ItemWindowController : MonoBehaviour
                 this.UseItemAfter();
                 break;
         }
-
-        this.battleEvent._NormalEvent.EnableInput(false);
     }
 
     // アイテム使用：カードレベルアップ
