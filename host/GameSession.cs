@@ -35,6 +35,8 @@ public class GameSession
         {
             typeof(Purchaser).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
+        // The saved store is read again from its file, as a new process would.
+        typeof(PreviewLabs.PlayerPrefs).GetField("loadedFolder", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         EngineHost.BuildScene = SceneBuilder.Build;
         GameSession s = new GameSession();
         List<string> output = new List<string>();

@@ -66,8 +66,8 @@ public class OptionWindowTests
         Assert.False(OptionPlay.Shown("optionWindow"));
         Assert.Contains("OptionButton/textButtonOption: オプション", s.Screen());
 
-        // The next flushing save (a step forward) writes the volume; after a restart it is lit again.
-        OptionPlay.Run(s, "tap NormalButton_L");
+        // The next flushing save (back on the field after an event) writes the volume; after a restart it is lit again.
+        OptionPlay.Run(s, "tap NormalButton_L", "wait 3", "tap RandomButton_R", "wait 4");
         s = GameSession.Start(EngineHost.PersistentDataPath, 1);
         OptionPlay.Run(s, "call TitleManager.OnClickStart", "wait 2", "tap OptionButton");
         Assert.Equal(Color.green, OptionPlay.Label("textBgm1").color);
