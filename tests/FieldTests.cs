@@ -148,3 +148,183 @@ public class FieldWalkTests
         Assert.DoesNotContain("UIDialog", screen);
     }
 }
+
+public class FieldRandomEventTests
+{
+    /// <summary>Raises the random event as the lottery hands it over, presses the left button and waits.</summary>
+    private static string Press(GameSession s, string type, string wait = "wait 2.5")
+    {
+        return Field.Run(s, "call RandomEvent.RandomEventRaise " + type, "tap RandomButton_L", wait);
+    }
+
+    [Fact]
+    public void PotionSellerLevelsUpThenTheWarpWindowOpens()
+    {
+        GameSession s = Field.Enter(37);
+        string screen = Field.Run(s, "tap NormalButton_L", "wait 3");
+        Assert.Equal("あやしい　くすりうりが　いる。\\n「レベルが　あがる　くすりだよ。3Gで　どうだい？」", Field.Shown(screen, "MainText"));
+        screen = Field.Run(s, "tap RandomButton_L", "wait 2.5");
+        Assert.Equal("Heroの　レベルが　あがった！", Field.Shown(screen, "MainText"));
+        Assert.Equal("27", Field.Shown(screen, "goldText"));
+        Assert.Equal("2", Field.Shown(screen, "lvText"));
+        screen = Field.Run(s, "wait 2");
+        Assert.Equal("どうする？", Field.Shown(screen, "MainText"));
+        Assert.Null(Field.Shown(screen, "RandomButton_LText"));
+        screen = Field.Run(s, "tap NormalButton_R");
+        Assert.Equal("はじまりの洞窟", Field.Shown(screen, "Stage_01name"));
+        Assert.Equal("ワープ", Field.Shown(screen, "WarpButtonText"));
+    }
+
+    [Fact]
+    public void PotionRefusedWithoutMoneyCancelledOrPaidForNothing()
+    {
+        GameSession s = Field.Enter(1, ("PlayerData.GoldCount", 2));
+        string screen = Press(s, "Powerup", "wait 1");
+        Assert.Equal("「おかねが　たりないようだね」", Field.Shown(screen, "MainText"));
+        Assert.Equal("2", Field.Shown(screen, "goldText"));
+
+        s = Field.Enter(1, ("PlayerData.GoldCount", 100));
+        screen = Field.Run(s, "call RandomEvent.RandomEventRaise Powerup", "tap RandomButton_R", "wait 0.5");
+        Assert.Equal("「そうかい。また　おいで」", Field.Shown(screen, "MainText"));
+        Assert.Equal("100", Field.Shown(screen, "goldText"));
+
+        // Seed 5 misses the 90% roll: the price is paid, the level stays.
+        s = Field.Enter(5, ("PlayerData.GoldCount", 100));
+        screen = Press(s, "Powerup");
+        Assert.Equal("なにも　おこらなかった……", Field.Shown(screen, "MainText"));
+        Assert.Equal("97", Field.Shown(screen, "goldText"));
+        Assert.Equal("1", Field.Shown(screen, "lvText"));
+    }
+
+    [Fact]
+    public void InnAsksThePriceThenYesPaysAndRests()
+    {
+        GameSession s = Field.Enter(1, ("PlayerData.GoldCount", 100), ("PlayerData.PlayerHp", 5));
+        string screen = Press(s, "Heal", "wait 0.5");
+        Assert.Equal("「やどだいは　20Gだ。\\nはらって　いくかい？」", Field.Shown(screen, "MainText"));
+        Assert.Equal("はい", Field.Shown(screen, "RandomButton_LText"));
+        Assert.Equal("いいえ", Field.Shown(screen, "RandomButton_RText"));
+        screen = Field.Run(s, "tap RandomButton_L", "wait 2.5");
+        Assert.Equal("ぐっすり　ねむって　HPが　かいふくした！", Field.Shown(screen, "MainText"));
+        Assert.Equal("80", Field.Shown(screen, "goldText"));
+        Assert.Equal("25/25", Field.Shown(screen, "hpRatio"));
+    }
+
+    [Fact]
+    public void InnNoRestsForFreeButMayLoseHalfTheGold()
+    {
+        GameSession s = Field.Enter(1, ("PlayerData.GoldCount", 100), ("PlayerData.PlayerHp", 5));
+        string screen = Field.Run(s, "call RandomEvent.RandomEventRaise Heal", "tap RandomButton_L", "tap RandomButton_R", "wait 2.5");
+        Assert.Equal("100", Field.Shown(screen, "goldText"));
+        Assert.Equal("25/25", Field.Shown(screen, "hpRatio"));
+
+        s = Field.Enter(5, ("PlayerData.GoldCount", 100), ("PlayerData.PlayerHp", 5));
+        screen = Field.Run(s, "call RandomEvent.RandomEventRaise Heal", "tap RandomButton_L", "tap RandomButton_R", "wait 2.5");
+        Assert.Equal("ねている　あいだに　おかねを　ぬすまれた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("50", Field.Shown(screen, "goldText"));
+        Assert.Equal("5/25", Field.Shown(screen, "hpRatio"));
+    }
+
+    [Fact]
+    public void ChaserTurnsOutABattle()
+    {
+        GameSession s = Field.Enter(1);
+        string screen = Press(s, "Chase", "wait 0.5");
+        Assert.StartsWith("[Monster12", Field.Shown(screen, "Monster"));
+        Assert.Equal("にげる", Field.Shown(screen, "BattleButton_RText"));
+    }
+
+    [Fact]
+    public void DevilStatueTakesHalfTheHpThenLevelsCardsOrCurses()
+    {
+        GameSession s = Field.Enter(1);
+        string before = Field.Shown(s.Screen(), "card0");
+        string screen = Press(s, "Devilstatue");
+        Assert.Equal("てふだの　カードが　レベルアップした！", Field.Shown(screen, "MainText"));
+        Assert.Equal("13/25", Field.Shown(screen, "hpRatio"));
+        Assert.Equal(before.Replace("[Card1", "[Card2"), Field.Shown(screen, "card0"));
+
+        s = Field.Enter(5);
+        screen = Press(s, "Devilstatue");
+        Assert.Equal("のろいを　うけて　しまった！", Field.Shown(screen, "MainText"));
+        Field.Run(s, "wait 2");
+        Assert.Equal(1, Field.Saved("PlayerData.IsCurse"));
+    }
+
+    [Fact]
+    public void GodStatueCuresLevelsUpOrSendsTheGoddess()
+    {
+        GameSession s = Field.Enter(1, ("PlayerData.IsPoision", 1));
+        string screen = Press(s, "Godstatue");
+        Assert.Equal("あたたかい　ひかりに　つつまれ\\nからだが　すっかり　かいふくした！", Field.Shown(screen, "MainText"));
+        Assert.Equal("どうする？", Field.Shown(Field.Run(s, "wait 3.5"), "MainText"));
+        Assert.Equal(0, Field.Saved("PlayerData.IsPoision"));
+
+        s = Field.Enter(5, ("PlayerData.PlayerHp", 5));
+        screen = Press(s, "Godstatue");
+        Assert.Equal("まばゆい　ひかりに　つつまれた！\\nHeroの　レベルが　あがった！", Field.Shown(screen, "MainText"));
+        Assert.Equal("2", Field.Shown(screen, "lvText"));
+
+        s = Field.Enter(6);
+        screen = Press(s, "Godstatue");
+        Assert.Equal("[Monster181]", Field.Shown(screen, "Monster"));
+        Assert.Equal("にげる", Field.Shown(screen, "BattleButton_RText"));
+    }
+
+    [Fact]
+    public void CemeteryGivesGoldCrystalsOrAnAccessory()
+    {
+        GameSession s = Field.Enter(3, ("PlayerData.GoldCount", 100));
+        Assert.Equal("120", Field.Shown(Press(s, "Cemetary"), "goldText"));
+
+        s = Field.Enter(5);
+        Assert.Equal("22", Field.Shown(Press(s, "Cemetary"), "cristalText"));
+
+        s = Field.Enter(37);
+        string screen = Press(s, "Cemetary", "wait 5");
+        Assert.Equal("木のお守りを　てに　いれた！", Field.Shown(screen, "MainText"));
+        Assert.Contains("241:0", Field.SavedText("EquipLoad.DataList"));
+    }
+
+    [Fact]
+    public void CemeteryCanRaiseAMonster()
+    {
+        GameSession s = Field.Enter(2);
+        string screen = Press(s, "Cemetary");
+        Assert.Equal("[Monster140]", Field.Shown(screen, "Monster"));
+        Assert.Equal("はかばから　洞窟グールが　はいでてきた！", Field.Shown(screen, "MainText"));
+    }
+
+    [Fact]
+    public void BlacksmithForgesInTheEquipmentWindowOrIsLeft()
+    {
+        GameSession s = Field.Enter(1);
+        string screen = Press(s, "Blacksmith", "wait 0.5");
+        Assert.Equal("たのむ", Field.Shown(screen, "EquipButtonText"));
+        screen = Field.Run(s, "tap Equip1_0", "tap EquipButton", "wait 1");
+        Assert.Contains("こん棒の　きょうかちが　+", Field.Shown(screen, "MainText"));
+        Assert.Equal("19", Field.Shown(screen, "cristalText"));
+        screen = Field.Run(s, "tap RandomButton_R", "wait 1.5");
+        Assert.Equal("どうする？", Field.Shown(screen, "MainText"));
+        Assert.Equal("すてる", Field.Shown(Field.Run(s, "tap ItemButton", "tap ItemChangeButton2"), "EquipDisposeButtonText"));
+    }
+
+    [Fact]
+    public void FloorGivesCrystalsOrATrapThatHitsUnlessAvoided()
+    {
+        GameSession s = Field.Enter(2);
+        string screen = Press(s, "Floor", "wait 3");
+        Assert.Equal("クリスタルを　1こ　みつけた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("21", Field.Shown(screen, "cristalText"));
+
+        s = Field.Enter(1);
+        screen = Press(s, "Floor", "wait 3");
+        Assert.Equal("Heroは　5の　ダメージを　うけた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("20/25", Field.Shown(screen, "hpRatio"));
+
+        s = Field.Enter(5);
+        screen = Press(s, "Floor", "wait 3");
+        Assert.Equal("Heroは　わなを　うまく　よけた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("25/25", Field.Shown(screen, "hpRatio"));
+    }
+}
