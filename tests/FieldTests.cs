@@ -328,3 +328,150 @@ public class FieldRandomEventTests
         Assert.Equal("25/25", Field.Shown(screen, "hpRatio"));
     }
 }
+
+public class FieldTreasureTests
+{
+    /// <summary>Raises a chest as the lottery hands it over and opens it.</summary>
+    private static string Open(GameSession s, string wait = "wait 0.5")
+    {
+        return Field.Run(s, "call TresureEvent.TresureEventRaise", "tap TresureButton_L", wait);
+    }
+
+    [Fact]
+    public void ChestFoundWalkingGivesEquipmentIntoTheBag()
+    {
+        GameSession s = Field.Enter(9);
+        string screen = Field.Run(s, "tap NormalButton_L", "wait 3");
+        Assert.Equal("たからばこを　みつけた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("むしする", Field.Shown(screen, "TresureButton_RText"));
+        screen = Field.Run(s, "tap TresureButton_L", "wait 0.5");
+        Assert.Equal("たからばこの　なかに　ショートソードが　はいっていた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("[Equip102]", Field.Shown(screen, "Equip"));
+        screen = Field.Run(s, "wait 3");
+        Assert.Equal("ショートソードを　てに　いれた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("102:0", Field.SavedText("EquipLoad.DataList"));
+        Assert.Equal("どうする？", Field.Shown(Field.Run(s, "wait 3"), "MainText"));
+    }
+
+    [Fact]
+    public void IgnoredChestIsLeftBehind()
+    {
+        GameSession s = Field.Enter(2);
+        string screen = Field.Run(s, "call TresureEvent.TresureEventRaise", "tap TresureButton_R", "wait 0.5");
+        Assert.Equal("たからばこを　あきらめた。", Field.Shown(screen, "MainText"));
+        Assert.Equal("どうする？", Field.Shown(Field.Run(s, "wait 2"), "MainText"));
+        Assert.Equal("", Field.SavedText("ItemLoad.DataList"));
+    }
+
+    [Fact]
+    public void ChestHoldsAnItemOrGoldOrAMimic()
+    {
+        GameSession s = Field.Enter(2);
+        Assert.Equal("[Item001]", Field.Shown(Open(s, "wait 3"), "Item"));
+        Assert.Equal("1", Field.SavedText("ItemLoad.DataList"));
+
+        // The gold is added at once and only once; the "take" button that shows with it changes nothing.
+        s = Field.Enter(8);
+        string screen = Open(s);
+        Assert.Equal("10Gを　てに　いれた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("40", Field.Shown(screen, "goldText"));
+        Assert.Equal("40", Field.Shown(Field.Run(s, "wait 3"), "goldText"));
+
+        s = Field.Enter(35);
+        screen = Open(s);
+        Assert.Equal("[Monster190]", Field.Shown(screen, "Monster"));
+        Assert.Equal("たからばこは　洞窟ミミックだった！", Field.Shown(screen, "MainText"));
+    }
+
+    [Fact]
+    public void TrapFailureExplodesOrPoisons()
+    {
+        GameSession s = Field.Enter(7);
+        string screen = Open(s);
+        Assert.Equal("たからばこに　わなが　しかけられている！", Field.Shown(screen, "MainText"));
+        Assert.Equal("あきらめる", Field.Shown(screen, "TrapButton_RText"));
+        screen = Field.Run(s, "tap TrapButton_L", "wait 0.5");
+        Assert.Equal("かいじょに　しっぱい！\\nたからばこが　ばくはつした！", Field.Shown(screen, "MainText"));
+        screen = Field.Run(s, "wait 1.5");
+        Assert.Equal("Heroは　10の　ダメージを　うけた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("15/25", Field.Shown(screen, "hpRatio"));
+
+        s = Field.Enter(1);
+        screen = Field.Run(s, "call TresureEvent.TresureEventRaise", "tap TresureButton_L", "tap TrapButton_L", "wait 1.5");
+        Assert.Equal("Heroは　どくに　おかされた！", Field.Shown(screen, "MainText"));
+        Field.Run(s, "wait 2");
+        Assert.Equal(1, Field.Saved("PlayerData.IsPoision"));
+    }
+
+    [Fact]
+    public void TrapClearedGivesTheContentsOrIsGivenUp()
+    {
+        GameSession s = Field.Enter(16, ("PlayerData.PlayerAgi", 600));
+        string screen = Field.Run(s, "call TresureEvent.TresureEventRaise", "tap TresureButton_L", "tap TrapButton_L", "wait 0.5");
+        Assert.Equal("わなを　かいじょした！\\nショートソードが　はいっていた！", Field.Shown(screen, "MainText"));
+        Field.Run(s, "wait 3");
+        Assert.Equal("102:0", Field.SavedText("EquipLoad.DataList"));
+
+        s = Field.Enter(7);
+        screen = Field.Run(s, "call TresureEvent.TresureEventRaise", "tap TresureButton_L", "tap TrapButton_R", "wait 2");
+        Assert.Equal("どうする？", Field.Shown(screen, "MainText"));
+        Assert.Equal("25/25", Field.Shown(screen, "hpRatio"));
+    }
+
+    [Fact]
+    public void CrystalChestCostsFiveForEquipmentOneRarityUp()
+    {
+        GameSession s = Field.Enter(15);
+        string screen = Field.Run(s, "tap NormalButton_L", "wait 3");
+        Assert.Equal("クリスタルで　あける", Field.Shown(screen, "TresureButton_LText"));
+        screen = Field.Run(s, "tap TresureButton_L", "wait 3");
+        Assert.Equal("毒除けの指輪+1を　てに　いれた！", Field.Shown(screen, "MainText"));
+        Assert.Equal("15", Field.Shown(screen, "cristalText"));
+        Assert.Equal("242:1", Field.SavedText("EquipLoad.DataList"));
+    }
+
+    [Fact]
+    public void CrystalChestWithoutEnoughCrystalsOffersTheShopThenReturns()
+    {
+        GameSession s = Field.Enter(15, ("PlayerData.CristalCount", 4));
+        string screen = Field.Run(s, "tap NormalButton_L", "wait 3", "tap TresureButton_L", "wait 0.5");
+        Assert.Equal("クリスタルが　たりない！", Field.Shown(screen, "MainText"));
+        Assert.Equal("クリスタルを　かう", Field.Shown(screen, "ItemGetButtonText"));
+        screen = Field.Run(s, "tap ItemGetButton");
+        Assert.Equal("クリスタル　30こ", Field.Shown(screen, "StoneBuyChoice01"));
+
+        // Closed unpaid: the chest still waits for crystals.
+        screen = Field.Run(s, "tap StoneCancelButton", "wait 0.5");
+        Assert.Equal("クリスタルが　たりない！", Field.Shown(screen, "MainText"));
+
+        UnityEngine.Purchasing.UnityPurchasing.PayNextPurchaseForTest();
+        Field.Run(s, "tap ItemGetButton", "tap StoneBuy01", "tap StoneAddButton", "wait 1");
+        screen = Field.Run(s, "tap StoneCancelButton", "wait 1");
+        Assert.Equal("34", Field.Shown(screen, "cristalText"));
+        Assert.Equal("クリスタルで　あける", Field.Shown(screen, "TresureButton_LText"));
+        Assert.Null(Field.Shown(screen, "ItemGetButtonText"));
+        screen = Field.Run(s, "tap TresureButton_L", "wait 3");
+        Assert.Equal("29", Field.Shown(screen, "cristalText"));
+    }
+
+    [Fact]
+    public void FullBagIsOrganizedAndThePickUpRetried()
+    {
+        string full = string.Join(",", Enumerable.Repeat("2", 30));
+        GameSession s = Field.Enter(2, ("ItemLoad.DataList", full));
+        string screen = Open(s, "wait 3");
+        Assert.Equal("もちものが　いっぱいだ。\\nもちものを　せいりしますか？", Field.Shown(screen, "MainText"));
+        Assert.Equal("せいりする", Field.Shown(screen, "ItemGetButtonText"));
+        screen = Field.Run(s, "tap ItemGetButton", "wait 0.5");
+        Assert.Equal("すてる", Field.Shown(screen, "DisposeButtonText"));
+
+        // Closing with the bag still full keeps the item waiting.
+        screen = Field.Run(s, "tap ItemButton", "wait 0.5");
+        Assert.Equal("もちものが　いっぱいだ。\\nもちものを　せいりしますか？", Field.Shown(screen, "MainText"));
+
+        screen = Field.Run(s, "tap ItemGetButton", "tap Item1_0", "tap DisposeButton", "tap ItemConfirmButton_L", "tap ItemButton", "wait 0.5");
+        Assert.Equal("薬草を　てに　いれた！", Field.Shown(screen, "MainText"));
+        Assert.EndsWith(",2,1", Field.SavedText("ItemLoad.DataList"));
+        Assert.Equal(30, Field.SavedText("ItemLoad.DataList").Split(',').Length);
+    }
+}
