@@ -42,6 +42,8 @@ public partial class SceneBuilder
         GameObject manager = Make("GameEventManager", null);
         Add<PlayerStatus>(manager);
         Set(Add<BattleEvent>(manager), "colorDamageFlash", Color.red);
+        // The scene's first-strike percent (the field defaults to 0, which would make a first strike impossible).
+        Set(manager.GetComponent<BattleEvent>(), "MonsterFirstStrikePercent", 30);
         Add<NormalEvent>(manager);
         GameObject game = Make("GameManager", null);
         game.tag = "GameManager";

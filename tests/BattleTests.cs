@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Starts the battles of GameScene from the title, the way the player reaches them, and keeps every command's output.
+/// </summary>
+public class BattleRun
+{
+    public readonly GameSession S;
+    private readonly List<string> log = new List<string>();
+
+    /// <summary>A returning player past the tutorial with these save keys, in GameScene.</summary>
+    public BattleRun(int seed, params (string key, object value)[] keys)
+    {
+        S = Play.InGame(seed, keys);
+    }
+
+    /// <summary>Carries out the commands; returns the screen after the last one.</summary>
+    public string Do(params string[] commands)
+    {
+        foreach (string c in commands)
+        {
+            log.Add(S.Do(c));
+        }
+        Assert.DoesNotContain("! exception", string.Join("\n", log));
+        System.IO.File.AppendAllText("/tmp/i8/dbg.txt", "== " + string.Join(" | ", commands) + "\n" + log[log.Count - 1] + "\n" + S.Screen() + "\n"); //DBG
+        return S.Screen();
+    }
+
+    /// <summary>One step forward from the field (NormalButton_L), then the encounter's first seconds.</summary>
+    public string Advance(float seconds = 3f)
+    {
+        return Do("tap NormalButton_L", "wait " + seconds);
+    }
+
+    /// <summary>Runs the frames half a second at a time until the screen shows TEXT (at most SECONDS); returns the screen.</summary>
+    public string Until(string text, float seconds = 10f)
+    {
+        string screen = S.Screen();
+        for (float t = 0f; t < seconds && !screen.Contains(text); t += 0.5f)
+        {
+            screen = Do("wait 0.5");
+        }
+        Assert.Contains(text, screen);
+        return screen;
+    }
+
+    /// <summary>Everything the run printed so far.</summary>
+    public string Log => string.Join("\n", log);
+
+    public static BattleEvent Battle => BattleEvent.GetInstance();
+    public static PlayerData Player => GameObject.Find("GameData").GetComponent<PlayerData>();
+    public static float Gauge => GameObject.Find("EnemyGauge").GetComponent<Image>().fillAmount;
+    public static SoundManager.BGM Bgm => SoundManager.GetInstance().GetCurrentBGM();
+}
+
+public class BattleEncounterTests
+{
+    [Fact]
+    public void StepIntoBattleShowsMonsterGaugeTurnsAndSpawnMessage()
+    {
+        BattleRun r = new BattleRun(3);
+        string screen = r.Advance(1.5f);
+        Assert.Contains("Field/Monster: [Monster103]", screen);
+        Assert.Contains("MainText: 洞窟ゴブリンが　あらわれた！", screen);
+        Assert.Contains("textEnemyTurn: 1", screen);
+        Assert.Contains("BattleButton_RText: にげる", screen);
+        Assert.Equal(1f, BattleRun.Gauge);
+        Assert.Equal(SoundManager.BGM.Battle, BattleRun.Bgm);
+        Assert.True(BattleRun.Battle.IsInBattle);
+        screen = r.Do("wait 2");
+        Assert.Contains("洞窟ゴブリンは　こちらの　ようすを　うかがっている。", screen);
+    }
+
+    [Fact]
+    public void RareRollBringsTheStagesRareMonster()
+    {
+        BattleRun r = new BattleRun(18);
+        string screen = r.Advance(1.5f);
+        Assert.Contains("[Monster130]", screen);
+        Assert.Contains("洞窟金色スライムが　あらわれた！", screen);
+    }
+
+    [Fact]
+    public void BossLengthBringsTheBossWithBossMusic()
+    {
+        BattleRun r = new BattleRun(3, ("PlayerData.MeterCount", 90));
+        string screen = r.Advance(1.5f);
+        Assert.Contains("[Monster151]", screen);
+        Assert.Contains("洞窟の主オーガが　あらわれた！", screen);
+        Assert.Equal(SoundManager.BGM.BossBattle, BattleRun.Bgm);
+    }
+
+    [Fact]
+    public void FasterMonsterMayStrikeFirst()
+    {
+        BattleRun r = new BattleRun(2, ("PlayerData.StageNumber", 2));
+        string screen = r.Advance(3f);
+        Assert.Contains("水路ネズミの　せんせいこうげき！", screen);
+        screen = r.Do("wait 6");
+        Assert.DoesNotContain("hpRatio: 25/25", screen);
+    }
+}
+
+public class BattleCardTests
+{
+    [Fact]
+    public void DraggingACardUpAttacksRedealsAndPassesTheTurn()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        string screen = r.Do("drag card0 0 300", "wait 1");
+        Assert.Contains("MainText: 洞窟ゴブリンに7のダメージ！", screen);
+        Assert.Equal(4, BattleRun.Battle._MonsterData.Monsterhp);
+        screen = r.Do("wait 1.5");
+        Assert.Equal(4f / 11f, BattleRun.Gauge, 3);
+        Assert.Contains("card0: [Card15]", screen);
+        Assert.Contains("textEnemyTurn: 0", screen);
+        screen = r.Do("wait 6");
+        Assert.Contains("hpRatio: 21/25", screen);
+        Assert.Contains("textEnemyTurn: 1", screen);
+    }
+
+    [Fact]
+    public void HealCardHealsAndGuardCardRaisesDefence()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        r.Do("drag card0 0 300", "wait 9");
+        r.Do("drag card1 0 300");
+        string screen = r.Until("HPが4回復した！");
+        Assert.Contains("hpRatio: 25/25", screen);
+        r.Until("うかがっている。");
+        Assert.Equal(0f, BattleRun.Player.SkillUpPercentDef, 3);
+        r.Do("drag card2 0 300");
+        r.Until("守備力が10%上がった！");
+        Assert.True(BattleRun.Player.SkillUpPercentDef > 0f);
+    }
+
+    [Fact]
+    public void ShortDragShowsCardInfoAndReturnsAtNoCost()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        string screen = r.Do("drag card0 0 50", "wait 1");
+        Assert.Contains("【刺突Lv1】\\nダメージ7　命中率100%", screen);
+        Assert.Contains("card0: [Card12]", screen);
+        Assert.Contains("textEnemyTurn: 1", screen);
+        Assert.Equal(11, BattleRun.Battle._MonsterData.Monsterhp);
+    }
+}
+
+public class BattleMergeTests
+{
+    [Fact]
+    public void DroppingOnTheSameCardLevelsItUpAndCostsATurn()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        string screen = r.Do("drag card0 648 0", "wait 1");
+        Assert.Contains("カードが　レベルアップした！", screen);
+        Assert.Contains("card3: [Card22]", screen);
+        Assert.Contains("card0: [Card13]", screen);
+        Assert.Contains("textEnemyTurn: 0", screen);
+    }
+
+    [Fact]
+    public void TopLevelOrDifferentCardsDoNotMerge()
+    {
+        BattleRun r = new BattleRun(3, ("CardManager.ListCardId", "51,51,13,14,15"));
+        r.Advance(5f);
+        string screen = r.Do("drag card0 216 0", "wait 1", "drag card2 216 0", "wait 1");
+        Assert.Contains("card0: [Card51]", screen);
+        Assert.Contains("card1: [Card51]", screen);
+        Assert.Contains("card2: [Card13]", screen);
+        Assert.Contains("card3: [Card14]", screen);
+        Assert.Contains("textEnemyTurn: 1", screen);
+        Assert.DoesNotContain("レベルアップ", screen);
+    }
+}
