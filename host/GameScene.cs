@@ -57,6 +57,8 @@ public partial class SceneBuilder
         GameObject field = Named("Field", canvas, false);
         Named("Animations", field, false);
         Add<UIUpDate>(Make("UIUpDate", field));
+        // The monster image lies inside its mask: hiding the mask at a battle's end hides the monster.
+        Named("MonsterMask", field, false);
         GameObject bar = Named("StatusBar", canvas, false);
         string[] icons = { "iconConfuse", "iconBleed", "iconPoison", "iconParalysis", "iconStone", "iconDeadCurse" };
         for (int i = 0; i < icons.Length; i++)
@@ -353,7 +355,7 @@ public partial class SceneBuilder
             "SkillMainText=SkillMessageWindow ItemMainText=ItemMessageWindow StatusMainText=StatusMessageWindow " +
             "EquipMainText=EquipWindow imageSkillButtonEffect=BattleButton_L textEnemyTurn=EnemyTurn WarpMainText=WarpWindow " +
             "imageLockScreen=lockScreenForPurchase textLockScreen=lockScreenForPurchase textLockScreenMessage=lockScreenForPurchase " +
-            "textStoneCount=iconStone textCurseCount=iconDeadCurse textBleedCount=iconBleed textConfuseCount=iconConfuse DeadMan01=Field");
+            "Monster=MonsterMask textStoneCount=iconStone textCurseCount=iconDeadCurse textBleedCount=iconBleed textConfuseCount=iconConfuse DeadMan01=Field");
         foreach (System.Type t in new[] { typeof(NormalEvent), typeof(BattleEvent), typeof(RandomEvent), typeof(TresureEvent),
             typeof(EquipLoad), typeof(ItemLoad), typeof(Button), typeof(TutorialController), typeof(UIUpDate) })
         {

@@ -63,7 +63,7 @@ public class BattleEncounterTests
     {
         BattleRun r = new BattleRun(3);
         string screen = r.Advance(1.5f);
-        Assert.Contains("Field/Monster: [Monster103]", screen);
+        Assert.Contains("MonsterMask/Monster: [Monster103]", screen);
         Assert.Contains("MainText: 洞窟ゴブリンが　あらわれた！", screen);
         Assert.Contains("textEnemyTurn: 1", screen);
         Assert.Contains("BattleButton_RText: にげる", screen);
@@ -178,5 +178,104 @@ public class BattleMergeTests
         Assert.Contains("card3: [Card14]", screen);
         Assert.Contains("textEnemyTurn: 1", screen);
         Assert.DoesNotContain("レベルアップ", screen);
+    }
+}
+
+public class BattleSkillTests
+{
+    [Fact]
+    public void SkillWindowNamesTheSkillAndUseBuffsAndRedeals()
+    {
+        BattleRun r = new BattleRun(3, ("CardManager.ListCardId", "11,11,11,11,15"));
+        r.Advance(5f);
+        string screen = r.Do("tap BattleButton_L");
+        Assert.Contains("SkillMainText: 斬撃の極意\\n攻撃力が一時的に50%上がる", screen);
+        screen = r.Do("tap card3");
+        Assert.Contains("SkillMainText: 斬撃の構え\\n攻撃力が一時的に30%上がる", screen);
+        screen = r.Do("tap SkillUseButton", "wait 1");
+        Assert.Contains("MainText: 武器に力がみなぎる！", screen);
+        Assert.DoesNotContain("SkillMainText", screen);
+        Assert.Equal(0.4f, BattleRun.Player.SkillUpPercentAtk, 3);
+        screen = r.Until("うかがっている。");
+        Assert.Contains("card3: [Card11]", screen);
+        Assert.Contains("card0: [Card14]", screen);
+        Assert.Contains("textStatusUpInfo: 攻撃＋20％", screen);
+    }
+
+    [Fact]
+    public void SameSkillTypeTwiceInARowIsRefusedAndTheButtonShuffles()
+    {
+        BattleRun r = new BattleRun(5, ("CardManager.ListCardId", "11,11,11,11,11"));
+        r.Advance(5f);
+        r.Do("tap BattleButton_L", "tap card3", "tap card4", "tap SkillUseButton");
+        string screen = r.Until("うかがっている。");
+        Assert.Contains("card2: [Card11]", screen);
+        Assert.Contains("card3: [Card11]", screen);
+        Assert.Contains("card4: [Card11]", screen);
+        Assert.Contains("BattleButton_LText: シャッフル", screen);
+        screen = r.Do("tap BattleButton_L", "wait 0.5");
+        Assert.DoesNotContain("SkillMainText", screen);
+        Assert.Contains("textEnemyTurn: 0", r.Until("textEnemyTurn: 0", 3f));
+    }
+
+    [Fact]
+    public void HealSkillOfFourCuresPoison()
+    {
+        BattleRun r = new BattleRun(3, ("CardManager.ListCardId", "15,15,15,15,11"), ("PlayerData.IsPoision", 1));
+        r.Advance(5f);
+        Assert.True(BattleRun.Player.IsPoison);
+        string screen = r.Do("tap BattleButton_L");
+        Assert.Contains("SkillMainText: ", screen);
+        r.Do("tap SkillUseButton", "wait 1");
+        Assert.False(BattleRun.Player.IsPoison);
+    }
+}
+
+public class BattleEscapeTests
+{
+    [Fact]
+    public void EscapeSucceedsBackToTheField()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        string screen = r.Do("tap BattleButton_R", "wait 0.5");
+        Assert.Contains("MainText: Heroは　にげだした！", screen);
+        screen = r.Until("どうする？");
+        Assert.DoesNotContain("[Monster103]", screen);
+        Assert.Contains("NormalButton_LText: すすむ", screen);
+        Assert.False(BattleRun.Battle.IsInBattle);
+    }
+
+    [Fact]
+    public void FailedEscapeLetsTheMonsterAttack()
+    {
+        BattleRun r = new BattleRun(12, ("PlayerData.StageNumber", 2));
+        r.Advance(5f);
+        r.Do("tap BattleButton_R");
+        r.Until("しかし　まわりこまれてしまった！", 3f);
+        string screen = r.Until("Heroは　11の　ダメージを　うけた！");
+        Assert.Contains("hpRatio: 14/25", screen);
+        Assert.True(BattleRun.Battle.IsInBattle);
+    }
+
+    [Fact]
+    public void BossCannotBeEscaped()
+    {
+        BattleRun r = new BattleRun(3, ("PlayerData.MeterCount", 90));
+        r.Advance(5f);
+        string screen = r.Do("tap BattleButton_R", "wait 3");
+        Assert.Contains("MainText: この　てきからは　にげられない！", screen);
+        Assert.Contains("[Monster151]", screen);
+        Assert.Contains("hpRatio: 25/25", screen);
+    }
+
+    [Fact]
+    public void InTheArenaTheButtonOpensTheWarpWindow()
+    {
+        BattleRun r = new BattleRun(3, ("PlayerData.StageNumber", 9));
+        string screen = r.Advance(5f);
+        Assert.Contains("BattleButton_RText: ワープ", screen);
+        screen = r.Do("tap BattleButton_R", "wait 1");
+        Assert.Contains("WarpMainText: どこへ　ワープしますか？", screen);
     }
 }
