@@ -47,6 +47,25 @@ public class BattleRun
         return screen;
     }
 
+    /// <summary>Passes turns with the shuffle button (no skill in hand) until the screen shows TEXT, at most TURNS times.</summary>
+    public string ShuffleUntil(string text, int turns)
+    {
+        for (int i = 0; i < turns; i++)
+        {
+            Do("tap BattleButton_L");
+            for (float t = 0f; t < 10f; t += 0.5f)
+            {
+                string screen = Do("wait 0.5");
+                if (screen.Contains(text))
+                {
+                    return screen;
+                }
+            }
+        }
+        Assert.Fail("never shown: " + text);
+        return null;
+    }
+
     /// <summary>Everything the run printed so far.</summary>
     public string Log => string.Join("\n", log);
 
@@ -277,5 +296,102 @@ public class BattleEscapeTests
         Assert.Contains("BattleButton_RText: ワープ", screen);
         screen = r.Do("tap BattleButton_R", "wait 1");
         Assert.Contains("WarpMainText: どこへ　ワープしますか？", screen);
+    }
+}
+
+public class BattleMonsterTurnTests
+{
+    [Fact]
+    public void MonsterAttacksThenParalysesAndTheTurnIsLost()
+    {
+        BattleRun r = new BattleRun(4);
+        r.Advance(5f);
+        r.ShuffleUntil("Heroは　4の　ダメージを　うけた！", 1);
+        r.ShuffleUntil("Heroの　からだが　しびれた！", 4);
+        Assert.True(BattleRun.Player.IsParalysis);
+        r.ShuffleUntil("Heroは　からだが　しびれて　うごけない！", 8);
+    }
+
+    [Fact]
+    public void WornAmuletResistsParalysis()
+    {
+        BattleRun r = new BattleRun(4, ("EquipLoad.DataList", ""), ("EquipLoad.EquipList", "131:0,0:0,0:0,0:0,244:0,0:0"));
+        r.Advance(5f);
+        r.ShuffleUntil("しかし　Heroには　きかなかった！", 4);
+        Assert.False(BattleRun.Player.IsParalysis);
+    }
+
+    [Fact]
+    public void PoisonAndBleedHurtAtTheStartOfEachTurn()
+    {
+        BattleRun r = new BattleRun(3, ("PlayerData.IsPoision", 1), ("PlayerData.IsBleed", 1), ("PlayerData.CountBleed", 5));
+        r.Advance(1f);
+        string screen = r.Until("しゅっけつで　2の　ダメージ！");
+        Assert.Contains("Heroは　どくで　1の　ダメージ！", screen);
+        Assert.Contains("hpRatio: 22/25", screen);
+        Assert.Contains("textBleedCount: 4", screen);
+    }
+
+    [Fact]
+    public void StoneCountdownEndsInTheGameOverWindow()
+    {
+        BattleRun r = new BattleRun(3, ("PlayerData.IsStone", 1), ("PlayerData.CountStone", 1));
+        r.Advance(1f);
+        r.Until("からだが　かんぜんに　いしに　なってしまった……。");
+        string screen = r.Until("textMessage: Heroは　しんでしまった。");
+        Assert.Contains("hpRatio: 0/25", screen);
+    }
+
+    [Fact]
+    public void CurseCountdownEndsInTheGameOverWindow()
+    {
+        BattleRun r = new BattleRun(3, ("PlayerData.IsCurse", 1), ("PlayerData.CountCurse", 1));
+        r.Advance(1f);
+        r.Until("のろいの　ちからに　いのちを　うばわれた……。");
+        r.Until("textMessage: Heroは　しんでしまった。");
+    }
+
+    [Fact]
+    public void MonsterAttackAtLowHpEndsInTheGameOverWindow()
+    {
+        BattleRun r = new BattleRun(3, ("PlayerData.PlayerHp", 3));
+        r.Advance(5f);
+        r.ShuffleUntil("Heroは　4の　ダメージを　うけた！", 1);
+        string screen = r.Until("textMessage: Heroは　しんでしまった。");
+        Assert.Contains("hpRatio: 0/25", screen);
+    }
+}
+
+public class BattleVictoryTests
+{
+    [Fact]
+    public void WinGivesExpAndGoldLevelsUpAndPicksUpTheDrop()
+    {
+        BattleRun r = new BattleRun(35, ("CardManager.ListCardId", "41,41,41,41,41"), ("PlayerData.PlayerExp", 9));
+        r.Advance(5f);
+        r.Do("drag card0 0 300");
+        string screen = r.Until("洞窟スライムを　たおした！\\n4の　けいけんちと　4ゴールドを　てにいれた！");
+        Assert.Contains("goldText: 34", screen);
+        screen = r.Until("Heroは　レベル2に　あがった！");
+        Assert.Contains("lvText: 2", screen);
+        Assert.Contains("maxHpText: 29", screen);
+        Assert.Equal(7, BattleRun.Player.PlayerAtk);
+        r.Until("洞窟スライムは　火炎びんを　おとしていった！");
+        r.Until("火炎びんを　てに　いれた！");
+        r.Do("wait 3");
+        Assert.Equal("2", PreviewLabs.PlayerPrefs.GetString("ItemLoad.DataList", ""));
+        Assert.False(BattleRun.Battle.IsInBattle);
+    }
+
+    [Fact]
+    public void CurseTakenInThisBattleIsLiftedByTheWin()
+    {
+        BattleRun r = new BattleRun(3, ("CardManager.ListCardId", "41,41,41,41,41"), ("PlayerData.IsCurse", 1),
+            ("PlayerData.CountCurse", 9), ("PlayerData.isCursedInThisBattle", 1));
+        r.Advance(5f);
+        Assert.True(BattleRun.Player.IsCurse);
+        r.Do("drag card0 0 300");
+        r.Until("のろいが　とけた！");
+        Assert.False(BattleRun.Player.IsCurse);
     }
 }
