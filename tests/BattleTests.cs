@@ -66,6 +66,22 @@ public class BattleRun
         return null;
     }
 
+    /// <summary>Taps ButtonNextMessage (when shown) every half second until the screen shows TEXT, at most SECONDS.</summary>
+    public string NextUntil(string text, float seconds = 30f)
+    {
+        string screen = S.Screen();
+        for (float t = 0f; t < seconds && !screen.Contains(text); t += 0.5f)
+        {
+            if (screen.Contains("textButtonNextMessage"))
+            {
+                Do("tap ButtonNextMessage");
+            }
+            screen = Do("wait 0.5");
+        }
+        Assert.Contains(text, screen);
+        return screen;
+    }
+
     /// <summary>Everything the run printed so far.</summary>
     public string Log => string.Join("\n", log);
 
@@ -393,5 +409,49 @@ public class BattleVictoryTests
         r.Do("drag card0 0 300");
         r.Until("のろいが　とけた！");
         Assert.False(BattleRun.Player.IsCurse);
+    }
+}
+
+public class BattleBossTests
+{
+    private static readonly (string, object)[] Stage6 =
+    {
+        ("PlayerData.StageNumber", 6), ("PlayerData.PlayerAtk", 999), ("CardManager.ListCardId", "51,51,51,51,52"),
+    };
+
+    [Fact]
+    public void Stage6GoalBringsSeekWithTalkThenBatos()
+    {
+        BattleRun r = new BattleRun(3, Stage6[0], Stage6[1], Stage6[2], ("PlayerData.MeterCount", 190));
+        r.Advance(1f);
+        string screen = r.Until("MainText: 「よくぞ　ここまで　たどりついたな。」");
+        Assert.Contains("[Monster655]", screen);
+        Assert.Equal(SoundManager.BGM.BossBattle, BattleRun.Bgm);
+        r.NextUntil("「わたしは　シーク。\\nやみの　あるじに　つかえる　もの。」", 3f);
+        r.NextUntil("シークは　こちらの　ようすを　うかがっている。");
+        r.Do("drag card0 0 300");
+        r.NextUntil("「ぐっ……　まさか　この　わたしが……。」");
+        r.NextUntil("シークを　たおした！");
+        r.Until("NormalButton_LText: すすむ");
+        r.Do("tap NormalButton_L");
+        screen = r.NextUntil("「わたしは　バトス。\\nこの　ダンジョンの　あるじ。」");
+        Assert.Contains("[Monster656]", screen);
+    }
+
+    [Fact]
+    public void BeatingTheLastBossSetsTheClearFlagAndShowsTheEnding()
+    {
+        BattleRun r = new BattleRun(3, Stage6[0], Stage6[1], Stage6[2], ("PlayerData.MeterCount", 210));
+        string screen = r.NextUntil("真のバトスは　こちらの　ようすを　うかがっている。");
+        Assert.Contains("[Monster657]", screen);
+        Assert.Equal(SoundManager.BGM.LastBossBattle, BattleRun.Bgm);
+        r.Do("drag card0 0 300");
+        r.NextUntil("「ばかな……　この　わたしが\\nにんげん　ごときに……。」");
+        for (int i = 0; i < 60 && r.S.Do("scene") == "GameScene"; i++)
+        {
+            r.Do(r.S.Screen().Contains("textButtonNextMessage") ? "tap ButtonNextMessage" : "wait 0.5", "wait 0.5");
+        }
+        Assert.Equal("EndingScene", r.S.Do("scene"));
+        Assert.Equal("0,0,0,0,0,1", PreviewLabs.PlayerPrefs.GetString("PlayerData.listStageClearFlag", "").Substring(0, 11));
     }
 }
