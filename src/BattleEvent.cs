@@ -1096,6 +1096,12 @@ public class BattleEvent : MonoBehaviour
     private void StopAnimation()
     {
         attackAnimeSlash.HideAnimationObject();
+        attackAnimeStab.HideAnimationObject();
+        attackAnimeBlow.HideAnimationObject();
+        attackAnimeMagic.HideAnimationObject();
+        attackAnimeIce.HideAnimationObject();
+        attackAnimeFire.HideAnimationObject();
+        attackAnimeThunder.HideAnimationObject();
     }
 
     /// <summary>

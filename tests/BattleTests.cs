@@ -25,7 +25,6 @@ public class BattleRun
             log.Add(S.Do(c));
         }
         Assert.DoesNotContain("! exception", string.Join("\n", log));
-        System.IO.File.AppendAllText("/tmp/i8/dbg.txt", "== " + string.Join(" | ", commands) + "\n" + log[log.Count - 1] + "\n" + S.Screen() + "\n"); //DBG
         return S.Screen();
     }
 
@@ -453,5 +452,89 @@ public class BattleBossTests
         }
         Assert.Equal("EndingScene", r.S.Do("scene"));
         Assert.Equal("0,0,0,0,0,1", PreviewLabs.PlayerPrefs.GetString("PlayerData.listStageClearFlag", "").Substring(0, 11));
+    }
+}
+
+public class BattleResumeTests
+{
+    [Fact]
+    public void QuittingMidBattleAndStartingAgainBringsBackMonsterHpAndTurns()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        r.Do("drag card0 0 300");
+        r.Until("Heroは　4の　ダメージを　うけた！");
+        r.Until("うかがっている。");
+        // Quitting the app writes the store to its file; the next run reads it back.
+        PreviewLabs.PlayerPrefs.Save();
+        GameSession again = GameSession.Start(EngineHost.PersistentDataPath, 3);
+        Assert.DoesNotContain("! exception", again.Do("call TitleManager.OnClickStart") + again.Do("wait 1"));
+        string screen = again.Screen();
+        Assert.Contains("[Monster103]", screen);
+        Assert.Contains("MainText: 洞窟ゴブリンが　あらわれた！", screen);
+        Assert.DoesNotContain("! exception", again.Do("wait 2"));
+        screen = again.Screen();
+        Assert.Contains("textEnemyTurn: 1", screen);
+        Assert.Contains("hpRatio: 21/25", screen);
+        Assert.Equal(4, BattleRun.Battle._MonsterData.Monsterhp);
+        Assert.Equal(4f / 11f, BattleRun.Gauge, 3);
+        Assert.True(BattleRun.Battle.IsInBattle);
+    }
+}
+
+public class BattleItemTests
+{
+    private static BattleRun InBattleWith(string items, params (string, object)[] more)
+    {
+        var keys = new List<(string, object)>(more) { ("ItemLoad.DataList", items) };
+        BattleRun r = new BattleRun(3, keys.ToArray());
+        r.Advance(5f);
+        r.Do("tap ItemButton", "tap Item1_0", "tap ItemUseButton");
+        return r;
+    }
+
+    [Fact]
+    public void BlindingPowderDelaysTheMonster()
+    {
+        BattleRun r = InBattleWith("7");
+        string screen = r.Until("洞窟ゴブリンの　うごきが　3ターン　おそくなった！", 3f);
+        Assert.Contains("textEnemyTurn: 4", screen);
+        Assert.Contains("textEnemyTurn: 3", r.Until("textEnemyTurn: 3", 3f));
+    }
+
+    [Fact]
+    public void FireBottleDamagesWithItsAnimation()
+    {
+        BattleRun r = InBattleWith("2");
+        Assert.Contains("火炎びんを　つかった！", r.Do("wait 0.5"));
+        r.Until("attackAnimeFire/Image: [attackAnimeFire_01]", 2f);
+        r.Until("洞窟ゴブリンに　30の　ダメージを　あたえた！", 3f);
+        r.Until("洞窟ゴブリンを　たおした！", 5f);
+    }
+
+    [Fact]
+    public void SmokeBallEscapesButNotFromABoss()
+    {
+        BattleRun r = InBattleWith("6");
+        r.Until("うまく　にげきれた！", 3f);
+        r.Until("どうする？", 3f);
+        Assert.False(BattleRun.Battle.IsInBattle);
+        BattleRun boss = InBattleWith("6", ("PlayerData.MeterCount", 90));
+        boss.Until("しかし　まわりこまれてしまった！", 3f);
+        Assert.True(BattleRun.Battle.IsInBattle);
+    }
+}
+
+public class BattleAnimationTests
+{
+    [Fact]
+    public void SpellEffectIsHiddenWhenItEnds()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        string screen = r.Do("drag card4 0 300");
+        Assert.Contains("attackAnimeMagic/Image: [attackAnimeMagic_01]", screen);
+        screen = r.Do("wait 1");
+        Assert.DoesNotContain("attackAnimeMagic", screen);
     }
 }
