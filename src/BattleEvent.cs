@@ -396,6 +396,8 @@ public class BattleEvent : MonoBehaviour
 
         IsInBattle = true;
         playerData.ResetBattleParameter();
+        SkillDisableTurn = 0;
+        SkillOldType = 0;
 
         _CardManager.ShowCardScreen(false, true);
 

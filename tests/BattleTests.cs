@@ -81,9 +81,6 @@ public class BattleRun
         return screen;
     }
 
-    /// <summary>Everything the run printed so far.</summary>
-    public string Log => string.Join("\n", log);
-
     public static BattleEvent Battle => BattleEvent.GetInstance();
     public static PlayerData Player => GameObject.Find("GameData").GetComponent<PlayerData>();
     public static float Gauge => GameObject.Find("EnemyGauge").GetComponent<Image>().fillAmount;
@@ -250,6 +247,15 @@ public class BattleSkillTests
         screen = r.Do("tap BattleButton_L", "wait 0.5");
         Assert.DoesNotContain("SkillMainText", screen);
         Assert.Contains("textEnemyTurn: 0", r.Until("textEnemyTurn: 0", 3f));
+    }
+
+    [Fact]
+    public void ChaseBattleStartsWithNoBlockedSkillType()
+    {
+        BattleRun r = new BattleRun(3, ("Battle.SkillOldType", 1), ("CardManager.ListCardId", "11,11,11,14,15"));
+        string screen = r.Do("call RandomEvent.ChaseDecision", "wait 1");
+        Assert.Contains("あやしい　かげの　しょうたいは　洞窟盗賊だった！", screen);
+        Assert.Contains("BattleButton_LText: スキル", screen);
     }
 
     [Fact]
