@@ -396,6 +396,8 @@ public class BattleEvent : MonoBehaviour
 
         IsInBattle = true;
         playerData.ResetBattleParameter();
+        SkillDisableTurn = 0;
+        SkillOldType = 0;
 
         _CardManager.ShowCardScreen(false, true);
 
@@ -1096,6 +1098,12 @@ public class BattleEvent : MonoBehaviour
     private void StopAnimation()
     {
         attackAnimeSlash.HideAnimationObject();
+        attackAnimeStab.HideAnimationObject();
+        attackAnimeBlow.HideAnimationObject();
+        attackAnimeMagic.HideAnimationObject();
+        attackAnimeIce.HideAnimationObject();
+        attackAnimeFire.HideAnimationObject();
+        attackAnimeThunder.HideAnimationObject();
     }
 
     /// <summary>
