@@ -49,6 +49,13 @@ public class GameSession
         return s;
     }
 
+    /// <summary>The app quits: both stores are written to their files, as Unity's PlayerPrefs (and its replacement) do on quit.</summary>
+    public void Quit()
+    {
+        PreviewLabs.PlayerPrefs.Save();
+        UnityEngine.PlayerPrefs.Save();
+    }
+
     /// <summary>Carries out one command line (see README) and returns what it prints.</summary>
     public string Do(string commandLine)
     {

@@ -35,6 +35,7 @@ public static class Program
             }
             Print(session.Do(line));
         }
+        session.Quit();
         return 0;
     }
 

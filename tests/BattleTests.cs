@@ -472,7 +472,7 @@ public class BattleResumeTests
         r.Until("Heroは　4の　ダメージを　うけた！");
         r.Until("うかがっている。");
         // Quitting the app writes the store to its file; the next run reads it back.
-        PreviewLabs.PlayerPrefs.Save();
+        r.S.Quit();
         GameSession again = GameSession.Start(EngineHost.PersistentDataPath, 3);
         Assert.DoesNotContain("! exception", again.Do("call TitleManager.OnClickStart") + again.Do("wait 1"));
         string screen = again.Screen();

@@ -143,7 +143,7 @@ public class ResultGameOverTests
         Assert.Contains("gameOverWindow", s.Screen());
         ResultRun.Do(s, "tap RetryButton", "wait 2");
         Assert.DoesNotContain("gameOverWindow", s.Screen());
-        Assert.Contains("Field/Monster: [Monster103]", s.Screen());
+        Assert.Contains("Field/MonsterMask/Monster: [Monster103]", s.Screen());
         Assert.Contains("BattleButton_RText: にげる", s.Screen());
         Assert.Contains("hpRatio: 25/25", s.Screen());
     }
