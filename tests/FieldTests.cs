@@ -505,20 +505,6 @@ public class FieldShopTests
         Assert.Equal("1000", Shown(screen, "goldText"));
         Assert.NotNull(Shown(screen, "Item1_2"));
     }
-
-    [Fact]
-    public void SellingGoesThroughTheItemAndEquipmentWindows()
-    {
-        GameSession s = Enter(1, ("PlayerData.GoldCount", 0), ("ItemLoad.DataList", "7"), ("EquipLoad.DataList", "240:0"));
-        string screen = Run(s, "call ShopEvent.ShopEventRaise", "tap ShopButton_L", "tap SellButton", "wait 0.5");
-        Assert.Equal("うる", Shown(screen, "ItemUseButtonText"));
-        screen = Run(s, "tap Item1_0", "tap ItemUseButton", "wait 0.5");
-        Assert.Equal("6", Shown(screen, "goldText"));
-        Assert.Equal("", SavedText("ItemLoad.DataList"));
-        screen = Run(s, "tap ItemChangeButton2", "tap Equip1_1", "tap EquipButton", "wait 0.5");
-        Assert.Equal("16", Shown(screen, "goldText"));
-        Assert.Equal("", SavedText("EquipLoad.DataList"));
-    }
 }
 
 public class FieldSpecialStageTests

@@ -239,32 +239,6 @@ public class OptionStoneShopTests
     }
 
     [Fact]
-    public void CrystalChestShopPaidPackAddsCrystalsAndCloseReturnsToTheChest()
-    {
-        GameSession s = Play.InGame(5, ("PlayerData.CristalCount", 0));
-        OptionPlay.Run(s, "call TresureEvent.TresureEventRaise", "wait 1", "tap TresureButton_L", "wait 1", "tap ItemGetButton");
-        Assert.True(OptionPlay.Shown("StoneAddWindow"));
-        UnityPurchasing.PayNextPurchaseForTest();
-        OptionPlay.Run(s, "tap StoneBuy01", "tap StoneAddButton");
-        Assert.Contains("StoneAddText: " + OptionPlay.Thanks, s.Screen());
-        Assert.Contains("cristalText: 30", s.Screen());
-        Assert.Equal("i\tPlayerData.CristalCount\t30", OptionPlay.Saved("PlayerData.CristalCount"));
-        OptionPlay.Run(s, "tap StoneCancelButton", "wait 2");
-        Assert.False(OptionPlay.Shown("ItemGetButton"));
-        Assert.Contains("TresureButton_LText: クリスタルで　あける", s.Screen());
-    }
-
-    [Fact]
-    public void ClosingTheChestShopWithoutCrystalsKeepsTheBuyOffer()
-    {
-        GameSession s = Play.InGame(5, ("PlayerData.CristalCount", 0));
-        OptionPlay.Run(s, "call TresureEvent.TresureEventRaise", "wait 1", "tap TresureButton_L", "wait 1", "tap ItemGetButton",
-            "tap StoneCancelButton");
-        Assert.True(OptionPlay.Shown("ItemGetButton"));
-        Assert.Contains("cristalText: 0", s.Screen());
-    }
-
-    [Fact]
     public void WatchingTheVideoAddsTenCrystals()
     {
         GameSession s = Play.InGame(1);

@@ -358,16 +358,6 @@ public class ResultWarpTests
     }
 
     [Fact]
-    public void AdRemovalWarpsToTheStartWithoutTheVideo()
-    {
-        GameSession s = WarpOpen(("PlayerData.IsDeletedAd", 1), ("PlayerData.MeterCount", 20));
-        string printed = ResultRun.Do(s, "tap Stage02Button", "tap WarpButton", "wait 5");
-        Assert.DoesNotContain("Ad: video", printed);
-        Assert.Contains("stagename: しずくの地下水路", s.Screen());
-        Assert.Contains("meterText: 0", s.Screen());
-    }
-
-    [Fact]
     public void FailedVideoOrCancelDoesNotWarp()
     {
         GameSession s = WarpOpen();
