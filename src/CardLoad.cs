@@ -24,7 +24,7 @@ public class CardLoad : MonoBehaviour
             return;
         }
 
-        // Level 1 only (ids 11..16): LevelUp/merge add 10 per level and LevelDown stops at 11..20 (CardManager.cs:801-845).
+        // 配るのはレベル1（ID 11～16）だけ。合成とレベルアップで+10ずつ上がる
         foreach (Entity_CardData.Param param in cardData.sheets[0].list)
         {
             if (param.CardID / 10 == 1)

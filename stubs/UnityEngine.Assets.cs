@@ -438,11 +438,3 @@ namespace UnityEngine.Networking
     {
     }
 }
-
-namespace UnityEngine.SocialPlatforms
-{
-    /// <summary>Stand-in for UnityEngine.SocialPlatforms: only imported by the scripts.</summary>
-    public static class SocialPlatformsNamespace
-    {
-    }
-}

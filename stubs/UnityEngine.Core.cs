@@ -222,12 +222,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (GetComponent(req.m_Type0) == null)
                 {
-                    if (need != null && GetComponent(need) == null)
-                    {
-                        AddComponent(need);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             if (typeof(Transform).IsAssignableFrom(type))
@@ -603,25 +600,10 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
 
         public RequireComponent(Type requiredComponent)
         {
             m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
         }
     }
 }

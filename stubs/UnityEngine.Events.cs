@@ -44,19 +44,9 @@ namespace UnityEngine.Events
             return copy;
         }
 
-        public int GetPersistentEventCount()
-        {
-            return persistent.Count;
-        }
-
         public void SetPersistentListenerState(int index, UnityEventCallState state)
         {
             states[index] = state;
-        }
-
-        public void RemoveAllListeners()
-        {
-            runtime.Clear();
         }
 
         protected void AddPersistent(Delegate d)
@@ -68,11 +58,6 @@ namespace UnityEngine.Events
         protected void AddRuntime(Delegate d)
         {
             runtime.Add(d);
-        }
-
-        protected void RemoveRuntime(Delegate d)
-        {
-            runtime.Remove(d);
         }
 
         /// <summary>The listeners to run now, persistent ones first.</summary>
@@ -105,11 +90,6 @@ namespace UnityEngine.Events
             AddRuntime(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveRuntime(call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate d in Calls())
@@ -131,11 +111,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             AddRuntime(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveRuntime(call);
         }
 
         public void Invoke(T0 arg0)

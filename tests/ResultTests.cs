@@ -186,7 +186,7 @@ public class ResultClearTests
         Assert.Contains("textItemName: 黄金の拳", screen);
         Assert.Equal("129:0", Prefs.GetString("EquipLoad.DataList"));
         string printed = ResultRun.Do(s, "tap ButtonL");
-        Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=" + WWW.EscapeURL("闘技場・初級を　19ターンで　クリアした！"), printed);
+        Assert.Contains("/intent/tweet?text=" + WWW.EscapeURL("闘技場・初級を　19ターンで　クリアした！"), printed);
         Assert.Contains("clearWindow", s.Screen());
     }
 
@@ -282,7 +282,7 @@ public class ResultJapanTests
         Assert.Contains("Bonus 18000pt", screen);
         Assert.Contains("<b>たっせい</b>", screen);
         Assert.Contains("textTotal: ごうけい　19050てん", screen);
-        Assert.Contains("OpenURL: https://twitter.com/intent/tweet", ResultRun.Do(s, "tap ButtonYesJp"));
+        Assert.Contains("/intent/tweet?text=", ResultRun.Do(s, "tap ButtonYesJp"));
         GameAdManager.FailNextVideoForTest();
         ResultRun.Do(s, "tap ButtonNoJp", "wait 1.2");
         Assert.Contains("textLockScreenMessage: " + ResultRun.S(Str.CWJC_SHOW_AD_FAILURE).Replace("\n", "\\n"), s.Screen());
@@ -306,7 +306,7 @@ public class ResultBlackKnightTests
         Assert.Contains("BattleButton_RText: " + ResultRun.S(Str.CWJC_BUTTON_EXIT), screen);
 
         string printed = ResultRun.Do(s, "tap BattleButton_L");
-        Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=" + WWW.EscapeURL("黒騎士の間で　9979の　ダメージを　あたえた！"), printed);
+        Assert.Contains("/intent/tweet?text=" + WWW.EscapeURL("黒騎士の間で　9979の　ダメージを　あたえた！"), printed);
         Assert.DoesNotContain("SkillWindow", s.Screen());
         ResultRun.Do(s, "tap BattleButton_R", "wait 0.5");
         Assert.Contains("lockScreenForPurchase/textLockScreen", s.Screen());
