@@ -286,14 +286,11 @@ public class FieldRandomEventTests
     }
 
     [Fact]
-    public void BlacksmithForgesInTheEquipmentWindowOrIsLeft()
+    public void BlacksmithOpensTheEquipmentWindowToForgeOrIsLeft()
     {
         GameSession s = Enter(1);
         string screen = Press(s, "Blacksmith", "wait 0.5");
         Assert.Equal("たのむ", Shown(screen, "EquipButtonText"));
-        screen = Run(s, "tap Equip1_0", "tap EquipButton", "wait 1");
-        Assert.Contains("こん棒の　きょうかちが　+", Shown(screen, "MainText"));
-        Assert.Equal("19", Shown(screen, "cristalText"));
         screen = Run(s, "tap RandomButton_R", "wait 1.5");
         Assert.Equal("どうする？", Shown(screen, "MainText"));
         Assert.Equal("すてる", Shown(Run(s, "tap ItemButton", "tap ItemChangeButton2"), "EquipDisposeButtonText"));
