@@ -293,7 +293,8 @@ public class FieldRandomEventTests
         Assert.Equal("たのむ", Shown(screen, "EquipButtonText"));
         screen = Run(s, "tap RandomButton_R", "wait 1.5");
         Assert.Equal("どうする？", Shown(screen, "MainText"));
-        Assert.Equal("すてる", Shown(Run(s, "tap ItemButton", "tap ItemChangeButton2"), "EquipDisposeButtonText"));
+        // The window left open is closed by its menu button; opened again it is the plain equipment window.
+        Assert.Equal("すてる", Shown(Run(s, "tap ItemButton", "tap ItemButton", "tap ItemChangeButton2"), "EquipDisposeButtonText"));
     }
 
     [Fact]
