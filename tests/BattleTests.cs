@@ -544,3 +544,64 @@ public class BattleAnimationTests
         Assert.DoesNotContain("attackAnimeMagic", screen);
     }
 }
+
+public class BattleMonsterActionTests
+{
+    /// <summary>Save keys that resume a battle with monster ID (its own HP, attack, magic and these action rates).</summary>
+    private static (string, object)[] Resume(int id, int hp, int atk, int rate01, int rate02, int rate10, string cards) => new (string, object)[]
+    {
+        ("", 1), ("Battle.orgMonsterDataId", id), ("Battle.Imagename", "Monster" + id), ("Battle.Turn", 1),
+        ("Battle.Monsterhp", hp), ("Battle.Monstermaxhp", hp), ("Battle.Monsteratk", atk), ("Battle.Monstermag", 4),
+        ("Battle.Actrate01", rate01), ("Battle.Actrate02", rate02), ("Battle.Actrate10", rate10), ("CardManager.ListCardId", cards),
+    };
+
+    [Fact]
+    public void BossHealsBelowMaxHpCastsSpellsAgainstMagicAndStrikesCriticallyThroughDefence()
+    {
+        // Ogre chief: atk 8, mag 5; the player's DEF 5 and MAG 12.
+        BattleRun r = new BattleRun(49, ("PlayerData.MeterCount", 90), ("PlayerData.PlayerAtk", 20), ("PlayerData.PlayerMag", 12),
+            ("CardManager.ListCardId", "11,12,13,14,15"));
+        r.Advance(5f);
+        r.Do("drag card0 0 300");
+        r.Until("Heroは　6の　ダメージを　うけた！");
+        Assert.Equal(16, BattleRun.Battle._MonsterData.Monsterhp);
+        r.Until("うかがっている。");
+        r.ShuffleUntil("洞窟の主オーガは　かいふくの　じゅもんを　となえた！", 1);
+        r.Until("洞窟の主オーガの　HPが　10　かいふくした！");
+        Assert.Equal(26, BattleRun.Battle._MonsterData.Monsterhp);
+        Assert.Equal(26f / 36f, BattleRun.Gauge, 3);
+        r.Until("うかがっている。");
+        r.ShuffleUntil("洞窟の主オーガの　つうこんの　いちげき！", 1);
+        Assert.Contains("hpRatio: 12/25", r.Until("Heroは　7の　ダメージを　うけた！"));
+        r.Until("うかがっている。");
+        r.ShuffleUntil("洞窟の主オーガは　じゅもんを　となえた！", 1);
+        Assert.Contains("hpRatio: 10/25", r.Until("Heroは　2の　ダメージを　うけた！"));
+    }
+
+    [Fact]
+    public void EerieLightLowersEveryCardAboveLevelOne()
+    {
+        BattleRun r = new BattleRun(9, Resume(109, 15, 9, 0, 10, 10, "21,32,43,14,25"));
+        r.Do("drag card3 0 300");
+        r.Until("洞窟ゾンビは　あやしい　ひかりを　はなった！");
+        string screen = r.Until("カードの　レベルが　さがった！");
+        Assert.Contains("card0: [Card11]", screen);
+        Assert.Contains("card1: [Card22]", screen);
+        Assert.Contains("card2: [Card33]", screen);
+        Assert.Contains("card4: [Card15]", screen);
+        Assert.Contains("hpRatio: 25/25", screen);
+    }
+
+    [Fact]
+    public void FleeingMonsterLeavesTheFieldWithNoReward()
+    {
+        BattleRun r = new BattleRun(2, Resume(130, 7, 6, 40, 10, 0, "11,12,13,14,15"));
+        r.Do("drag card3 0 300");
+        r.Until("洞窟金色スライムは　にげだした！");
+        string screen = r.Until("どうする？");
+        Assert.DoesNotContain("[Monster130]", screen);
+        Assert.Contains("NormalButton_LText: すすむ", screen);
+        Assert.Contains("goldText: 30", screen);
+        Assert.False(BattleRun.Battle.IsInBattle);
+    }
+}
