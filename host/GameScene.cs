@@ -106,6 +106,10 @@ public partial class SceneBuilder
         Btn(bottom, "TresureCancelButton", "TresureCancelButtonText", "TresureEvent.TresureIgnore");
         Btn(bottom, "ShopButton_L", "ShopButton_LText", "ShopEvent.ShopMode");
         Btn(bottom, "ShopButton_R", "ShopButton_RText", "ShopEvent.IgnoreMode");
+        // The treasure's get and cancel buttons stand over the bottom-left and bottom-right buttons.
+        string[] kinds = { "Normal", "Battle", "Random", "Tresure", "Trap", "Shop" };
+        Blocking.Area[named["ItemGetButton"]] = Blocking.Over(kinds.Select(k => named[k + "Button_L"]).ToArray());
+        Blocking.Area[named["TresureCancelButton"]] = Blocking.Over(kinds.Select(k => named[k + "Button_R"]).ToArray());
         GameObject buttonScreen = Named("ButtonScreen", bottom);
         Blocking.Area[buttonScreen] = Blocking.Before(buttonScreen);
 
@@ -149,7 +153,7 @@ public partial class SceneBuilder
         Finish("ToutchCancelPanel", "ButtonScreen", "ButtonNextMessage", "OptionButtonScreen", "TutorialLockPanel", "SkillWindow",
             "ShopWindow", "WarpWindow", "gameOverWindow", "BuyStone", "clearWindow", "clearWindowJp", "StoneAddWindow",
             "optionWindow", "dialogWindow", "nameEntryWindow", "badStatusBasePanel", "ItemConfirmButton_L", "ItemConfirmButton_R",
-            "EquipConfirmButton_L", "EquipConfirmButton_R");
+            "EquipConfirmButton_L", "EquipConfirmButton_R", "ItemGetButton", "TresureCancelButton");
         // The clear window's new-record mark is a fixed label.
         Set(Add<StringLoad>(named["textNewRecord"], true), "stringId", Str.CWJC_NEW_RECORD);
         foreach (KeyValuePair<(Component, string), GameObject> o in own.Where(o => o.Key.Item2 == "lockScreenForPurchase"))

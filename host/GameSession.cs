@@ -83,7 +83,6 @@ public class GameSession
                 case "scene": output.Add(EngineHost.ActiveSceneName); return;
                 case "wait": refusal = TryFloat(rest, out seconds) ? null : "! bad number: " + rest; break;
                 case "tap": refusal = Tap(rest); break;
-                case "call": refusal = Call(rest); break;
                 case "drag": refusal = Drag(rest); break;
                 case "type": refusal = Type(rest); break;
                 default: refusal = "! unknown command: " + parts[0]; break;
@@ -209,54 +208,6 @@ public class GameSession
         return null;
     }
 
-    /// <summary>call Type.Method [ARG]: a public method of the scene's live component of that type (no blocking).</summary>
-    private string Call(string args)
-    {
-        string[] a = args.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
-        int dot = a.Length > 0 ? a[0].LastIndexOf('.') : -1;
-        if (dot <= 0)
-        {
-            return "! usage: call Type.Method [ARG]";
-        }
-        string typeName = a[0].Substring(0, dot);
-        string methodName = a[0].Substring(dot + 1);
-        System.Type type = typeof(PlayerData).Assembly.GetType(typeName);
-        if (type == null)
-        {
-            return "! no type: " + typeName;
-        }
-        Component target = EngineHost.AllObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent(type))
-            .FirstOrDefault(c => c != null && (!(c is Behaviour) || ((Behaviour)c).enabled));
-        bool hasArg = a.Length > 1;
-        MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
-            .Where(x => x.Name == methodName)
-            .OrderBy(x => x.GetParameters().Length)
-            .FirstOrDefault(x => hasArg ? x.GetParameters().Length >= 1 && x.GetParameters().Skip(1).All(p => p.IsOptional)
-                : x.GetParameters().All(p => p.IsOptional));
-        if (m == null)
-        {
-            return "! no method: " + a[0] + (hasArg ? " with an argument" : "");
-        }
-        if (target == null && !m.IsStatic)
-        {
-            return "! no live " + typeName;
-        }
-        object[] values = m.GetParameters().Select(p => (object)System.Type.Missing).ToArray();
-        try
-        {
-            if (hasArg)
-            {
-                values[0] = Parse(a[1], m.GetParameters()[0].ParameterType);
-            }
-        }
-        catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException)
-        {
-            return "! bad argument: " + a[1];
-        }
-        m.Invoke(target, values);
-        return null;
-    }
-
     // ---- helpers ----
 
     /// <summary>The first active object named NAME (or at the path A/B), refused if covered by a blocker.</summary>
@@ -370,14 +321,15 @@ public class GameSession
 /// on an object it does not contain when it is a full-screen panel drawn after the object (later in depth-first
 /// hierarchy order), or an area blocker whose area holds the object. Full-screen: the panels the scenes mark
 /// (ToutchCancelPanel, windows, lock screens, FadeWindow while not transparent), the SceneFadeManager's
-/// FadeOverlay, UIDialog and the how-to copies. Area: ButtonScreen (the bottom buttons before it), CardScreen
-/// (the cards), OptionButtonScreen (the option button) and the tutorial locks (each its control area).
+/// FadeOverlay, UIDialog, the how-to copies and the ad stand-in's playing video (AdVideo). Area: ButtonScreen (the bottom buttons before it), CardScreen
+/// (the cards), OptionButtonScreen (the option button), the treasure's ItemGetButton and TresureCancelButton (the
+/// bottom-left and bottom-right buttons they stand over) and the tutorial locks (each its control area).
 /// </summary>
 public static class Blocking
 {
     public static readonly HashSet<GameObject> Full = new HashSet<GameObject>();
     public static readonly Dictionary<GameObject, Func<GameObject, bool>> Area = new Dictionary<GameObject, Func<GameObject, bool>>();
-    public static readonly HashSet<string> FullNames = new HashSet<string> { "FadeOverlay", "UIDialog", "HowTo(Clone)" };
+    public static readonly HashSet<string> FullNames = new HashSet<string> { "FadeOverlay", "UIDialog", "HowTo(Clone)", "AdVideo" };
 
     public static void Clear()
     {

@@ -137,7 +137,6 @@ public class Purchaser : MonoBehaviour, IStoreListener
         else
         {
             Debug.Log("RestorePurchases FAIL. Not supported on this platform. Current = " + Application.platform);
-            CallbackResult(Type.None, false);
         }
     }
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)

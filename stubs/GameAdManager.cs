@@ -1,5 +1,6 @@
 // Stand-in for the ad service behind GameAdManager (rewarded video): the player "watches" the video for one
-// virtual second, then exactly one callback runs; it succeeds unless a test asked the next video to fail.
+// virtual second, then exactly one callback runs; it succeeds unless a test asked the next video to fail. While it
+// plays, the video fills the screen (a full-screen Image named "AdVideo"), so nothing under it takes a tap.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -7,7 +8,7 @@ using UnityEngine;
 namespace com.norriria.gameworks
 {
     /// <summary>
-    /// Shows rewarded videos; the wait runs as a coroutine on a hidden object kept across scenes.
+    /// Shows rewarded videos; the wait runs as a coroutine on the video's own screen object, kept across scenes.
     /// </summary>
     public class GameAdManager
     {
@@ -15,8 +16,6 @@ namespace com.norriria.gameworks
 
         private static GameAdManager instance;
         private static bool failNext;
-
-        private Runner runner;
 
         public static GameAdManager Instance
         {
@@ -47,23 +46,21 @@ namespace com.norriria.gameworks
             failNext = false;
             Debug.Log("GameAdManager: showing rewarded video");
             EngineHost.Out.WriteLine("Ad: video");
-            if (runner == null)
-            {
-                var obj = new GameObject("GameAdManager");
-                UnityEngine.Object.DontDestroyOnLoad(obj);
-                runner = obj.AddComponent<Runner>();
-            }
-            runner.StartCoroutine(Play(success ? onSuccess : onFail));
+            var screen = new GameObject("AdVideo");
+            UnityEngine.Object.DontDestroyOnLoad(screen);
+            screen.AddComponent<UnityEngine.UI.Image>();
+            screen.AddComponent<Runner>().StartCoroutine(Play(screen, success ? onSuccess : onFail));
         }
 
-        private IEnumerator Play(Action callback)
+        private IEnumerator Play(GameObject screen, Action callback)
         {
             yield return new WaitForSeconds(VideoSeconds);
+            UnityEngine.Object.Destroy(screen);
             callback();
         }
 
         /// <summary>
-        /// Hidden behaviour that runs the video's wait.
+        /// Behaviour that runs the video's wait.
         /// </summary>
         private class Runner : MonoBehaviour
         {

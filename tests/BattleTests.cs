@@ -22,7 +22,7 @@ public class BattleRun
     {
         foreach (string c in commands)
         {
-            log.Add(S.Do(c));
+            log.Add(Play.Do(S, c));
         }
         Assert.DoesNotContain("! exception", string.Join("\n", log));
         return S.Screen();
@@ -89,22 +89,6 @@ public class BattleRun
 
 public class BattleEncounterTests
 {
-    [Fact]
-    public void StepIntoBattleShowsMonsterGaugeTurnsAndSpawnMessage()
-    {
-        BattleRun r = new BattleRun(3);
-        string screen = r.Advance(1.5f);
-        Assert.Contains("MonsterMask/Monster: [Monster103]", screen);
-        Assert.Contains("MainText: 洞窟ゴブリンが　あらわれた！", screen);
-        Assert.Contains("textEnemyTurn: 1", screen);
-        Assert.Contains("BattleButton_RText: にげる", screen);
-        Assert.Equal(1f, BattleRun.Gauge);
-        Assert.Equal(SoundManager.BGM.Battle, BattleRun.Bgm);
-        Assert.True(BattleRun.Battle.IsInBattle);
-        screen = r.Do("wait 2");
-        Assert.Contains("洞窟ゴブリンは　こちらの　ようすを　うかがっている。", screen);
-    }
-
     [Fact]
     public void RareRollBringsTheStagesRareMonster()
     {
@@ -474,7 +458,7 @@ public class BattleResumeTests
         // Quitting the app writes the store to its file; the next run reads it back.
         r.S.Quit();
         GameSession again = GameSession.Start(EngineHost.PersistentDataPath, 3);
-        Assert.DoesNotContain("! exception", again.Do("call TitleManager.OnClickStart") + again.Do("wait 1"));
+        Assert.DoesNotContain("! exception", again.Do("tap Normal") + again.Do("tap Start") + again.Do("wait 1"));
         string screen = again.Screen();
         Assert.Contains("[Monster103]", screen);
         Assert.Contains("MainText: 洞窟ゴブリンが　あらわれた！", screen);

@@ -13,7 +13,7 @@ public static class Field
     public static GameSession Enter(int seed, params (string key, object value)[] keys)
     {
         GameSession s = Play.Returning(seed, keys);
-        Run(s, "call TitleManager.OnClickStart", "wait 2");
+        Run(s, "tap Normal", "tap Start", "wait 2");
         return s;
     }
 
@@ -22,7 +22,7 @@ public static class Field
     {
         foreach (string c in commands)
         {
-            string output = s.Do(c);
+            string output = Play.Do(s, c);
             Assert.True(output == "", c + " → " + output);
         }
         return s.Screen();
@@ -422,6 +422,7 @@ public class FieldTreasureTests
         string screen = Run(s, "tap NormalButton_L", "wait 3", "tap TresureButton_L", "wait 0.5");
         Assert.Equal("クリスタルが　たりない！", Shown(screen, "MainText"));
         Assert.Equal("クリスタルを　かう", Shown(screen, "ItemGetButtonText"));
+        Assert.StartsWith("! blocked by", s.Do("tap TresureButton_L"));
         screen = Run(s, "tap ItemGetButton");
         Assert.Equal("クリスタル　30こ", Shown(screen, "StoneBuyChoice01"));
 
@@ -446,6 +447,7 @@ public class FieldTreasureTests
         GameSession s = Enter(2, ("ItemLoad.DataList", full));
         string screen = Open(s, "wait 3");
         Assert.Equal("せいりする", Shown(screen, "ItemGetButtonText"));
+        Assert.StartsWith("! blocked by", s.Do("tap TresureButton_L"));
         screen = Run(s, "tap ItemGetButton", "wait 0.5");
         Assert.Equal("すてる", Shown(screen, "DisposeButtonText"));
 

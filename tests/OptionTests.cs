@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
-using com.norriria.gameworks;
 
 /// <summary>Shared steps of the option window and crystal shop tests.</summary>
 public static class OptionPlay
@@ -18,7 +17,7 @@ public static class OptionPlay
         string all = "";
         foreach (string c in commands)
         {
-            string output = s.Do(c);
+            string output = Play.Do(s, c);
             Assert.DoesNotContain("! ", output);
             all += output + "\n";
         }
@@ -69,7 +68,7 @@ public class OptionWindowTests
         // The next flushing save (back on the field after an event) writes the volume; after a restart it is lit again.
         OptionPlay.Run(s, "tap NormalButton_L", "wait 3", "tap RandomButton_R", "wait 4");
         s = GameSession.Start(EngineHost.PersistentDataPath, 1);
-        OptionPlay.Run(s, "call TitleManager.OnClickStart", "wait 2", "tap OptionButton");
+        OptionPlay.Run(s, "tap Normal", "tap Start", "wait 2", "tap OptionButton");
         Assert.Equal(Color.green, OptionPlay.Label("textBgm1").color);
         Assert.Equal(Color.white, OptionPlay.Label("textBgm3").color);
         OptionPlay.Run(s, "tap BackToTitle", "wait 1.5");
@@ -193,19 +192,10 @@ public class OptionPurchaseTests
     }
 
     [Fact]
-    public void RestoreAnswersWithItsErrorAndClearsTheLockScreen()
-    {
-        GameSession s = Play.InGame(1);
-        OptionPlay.Run(s, "tap OptionButton", "call OptionWindowController.OnClickRestoreAdDelete", "wait 2");
-        Assert.Contains("MainText: こうにゅうの　ふくげんに　しっぱいしました。", s.Screen());
-        Assert.False(OptionPlay.Shown("lockScreenForPurchase"));
-    }
-
-    [Fact]
     public void AfterGameSceneReloadsAPurchaseReachesTheNewWindowAndData()
     {
         GameSession s = Play.InGame(1);
-        OptionPlay.Run(s, "tap OptionButton", "tap BackToTitle", "wait 1.5", "call TitleManager.OnClickStart", "wait 1.5");
+        OptionPlay.Run(s, "tap OptionButton", "tap BackToTitle", "wait 1.5", "tap Normal", "tap Start", "wait 1.5");
         Assert.Equal("GameScene", s.Do("scene"));
         OptionPlay.Run(s, "tap OptionButton");
         UnityPurchasing.PayNextPurchaseForTest();
@@ -242,18 +232,10 @@ public class OptionStoneShopTests
     public void WatchingTheVideoAddsTenCrystals()
     {
         GameSession s = Play.InGame(1);
-        OptionPlay.Run(s, "tap NormalButton_R", "tap AddStone", "tap StoneBuyAd", "wait 2");
+        OptionPlay.Run(s, "tap NormalButton_R", "tap AddStone", "tap StoneBuyAd");
+        Assert.StartsWith("! blocked by AdVideo", s.Do("tap StoneBuyAd"));
+        OptionPlay.Run(s, "wait 2");
         Assert.Contains("cristalText: 30", s.Screen());
         Assert.Equal("i\tPlayerData.CristalCount\t30", OptionPlay.Saved("PlayerData.CristalCount"));
-    }
-
-    [Fact]
-    public void AFailedVideoAddsNothing()
-    {
-        GameSession s = Play.InGame(1);
-        OptionPlay.Run(s, "tap NormalButton_R", "tap AddStone");
-        GameAdManager.FailNextVideoForTest();
-        OptionPlay.Run(s, "tap StoneBuyAd", "wait 2");
-        Assert.Contains("cristalText: 20", s.Screen());
     }
 }

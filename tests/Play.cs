@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -25,9 +27,31 @@ public static class Play
     public static GameSession InGame(int seed = 1, params (string key, object value)[] keys)
     {
         GameSession s = Returning(seed, keys);
-        s.Do("call TitleManager.OnClickStart");
+        s.Do("tap Normal");
+        s.Do("tap Start");
         s.Do("wait 2");
         return s;
+    }
+
+    /// <summary>
+    /// Carries out a command; "call Type.Method [ARG]" is the test's own call of a public method of the scene's live
+    /// component (an event raised, a result reached directly), which no control on screen reaches.
+    /// </summary>
+    public static string Do(GameSession s, string command)
+    {
+        if (!command.StartsWith("call "))
+        {
+            return s.Do(command);
+        }
+        // The scene's first frame runs before any input, as in the session.
+        s.Do("scene");
+        string[] a = command.Substring(5).Split(' ', 2);
+        int dot = a[0].LastIndexOf('.');
+        System.Type type = typeof(PlayerData).Assembly.GetType(a[0].Substring(0, dot));
+        MethodInfo m = type.GetMethods().First(x => x.Name == a[0].Substring(dot + 1) && x.GetParameters().Length == a.Length - 1);
+        Component target = EngineHost.AllObjects().Where(o => o.activeInHierarchy).Select(o => o.GetComponent(type)).First(c => c != null);
+        m.Invoke(target, a.Skip(1).Select(arg => GameSession.Parse(arg, m.GetParameters()[0].ParameterType)).ToArray());
+        return s.Do("wait 0.1");
     }
 
     /// <summary>A returning player past the tutorial, at the title.</summary>

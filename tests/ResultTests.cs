@@ -18,7 +18,7 @@ public static class ResultRun
         EngineHost.Out = printed;
         try
         {
-            string said = string.Join("\n", commands.Select(s.Do));
+            string said = string.Join("\n", commands.Select(c => Play.Do(s, c)));
             string all = said + "\n" + printed;
             Assert.DoesNotContain("! exception", all);
             return all;
@@ -256,7 +256,7 @@ public class ResultJapanTests
         ResultRun.Do(s, "wait 3");
         Assert.Equal("TitleScene", s.Do("scene"));
         Assert.Equal(1, Prefs.GetInt("PlayerData.StageNumber"));
-        Assert.Contains("Stage8Score: Player 987654", ResultRun.Do(s, "call TitleManager.OnClickRanking"));
+        Assert.Contains("Stage8Score: Player 987654", ResultRun.Do(s, "tap Ranking"));
     }
 
     [Fact]
@@ -313,7 +313,7 @@ public class ResultBlackKnightTests
         ResultRun.Do(s, "wait 3");
         Assert.Equal("TitleScene", s.Do("scene"));
         Assert.Equal(1, Prefs.GetInt("PlayerData.StageNumber"));
-        Assert.Contains("Stage11Score: Player", ResultRun.Do(s, "call TitleManager.OnClickRanking"));
+        Assert.Contains("Stage11Score: Player", ResultRun.Do(s, "tap Ranking"));
     }
 }
 

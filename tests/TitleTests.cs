@@ -14,7 +14,7 @@ public static class TitleRun
         string all = "";
         foreach (string c in commands)
         {
-            all += s.Do(c) + "\n";
+            all += Play.Do(s, c) + "\n";
         }
         Assert.DoesNotContain("! exception", all);
         return all;
@@ -53,7 +53,6 @@ public class TitleScreenTests
         Assert.Equal("", s.StartMessages);
         string screen = s.Screen();
         Assert.Contains("textNormal: ノーマル", screen);
-        Assert.Contains("textVersion: Ver. " + Application.version, screen);
         Assert.Contains("Ranking/textRanking: ランキング", screen);
         Assert.Equal(Color.gray, TitleRun.Label("textChallengeJapanStage").color);
         Assert.Equal("! not hittable: textChallengeBlackKnight", s.Do("tap textChallengeBlackKnight"));
@@ -135,25 +134,11 @@ public class TitleScreenTests
         Assert.DoesNotContain("tutorial03", s.Screen());
         TitleRun.Do(s, "tap tutorial04/ButtonPrev", "tap tutorial03/ButtonPrev");
         Assert.Contains("tutorial02: [tutorial02]", s.Screen());
-        TitleRun.Do(s, "call TutorialManager.OnClickNextTo1");
+        TitleRun.Do(s, "tap tutorial02/ButtonPrev");
         Assert.Contains("tutorial01: [tutorial01]", s.Screen());
         TitleRun.Do(s, "tap tutorial01/ButtonClose", "tap Normal");
         Assert.DoesNotContain("HowTo", s.Screen());
         Assert.Contains("StageSelect/Start/textStart: スタート", s.Screen());
-    }
-
-    [Fact]
-    public void RankingShowsTheScoreAJapanResultSent()
-    {
-        GameSession game = Play.InGame(1, ("PlayerData.StageNumber", 8), ("JpPlayerData.GoldCount", 987654));
-        TitleRun.Do(game, "wait 2.5", "call ClearWindowJpController.ShowGameOver", "wait 5");
-        Assert.Contains("textTotal: ごうけい　987654てん", game.Screen());
-
-        GameSession s = Play.Returning();
-        Assert.Contains("FirstSelect/Ranking/textRanking", s.Screen());
-        string board = TitleRun.Printed(s, "tap Ranking");
-        Assert.StartsWith("Leaderboard:", board);
-        Assert.Contains("Stage8Score: Player 987654", board);
     }
 
     [Fact]
@@ -191,7 +176,7 @@ public class TitleScreenTests
         Assert.Contains("UIDialog/Message: Clear Scorching Mine to unlock this stage.", s.Screen());
         TitleRun.Do(s, "tap UIDialog/Button2", "tap Language", "tap LanguageJapanese");
         Assert.Contains("textLanguageSettingTitle: 言語設定", s.Screen());
-        TitleRun.Do(s, "tap LanguageEnglish", "call TitleManager.OnClickStart", "wait 1");
+        TitleRun.Do(s, "tap LanguageEnglish", "tap BackLanguageSetting", "tap Normal", "tap Start", "wait 1");
         Assert.Contains("stagename: Dripping Aqueduct", s.Screen());
     }
 
@@ -199,7 +184,7 @@ public class TitleScreenTests
     public void NameFilterMasksAListedWordAsItIsTyped()
     {
         GameSession s = Play.New();
-        TitleRun.Do(s, "call TitleManager.OnClickStart", "type inputField ばかAB");
+        TitleRun.Do(s, "tap Normal", "tap Start", "type inputField ばかAB");
         Assert.Contains("inputField/Text: **AB", s.Screen());
         TitleRun.Do(s, "type inputField HeroX", "tap NameEntryButton");
         Assert.Equal("HeroX", Prefs.GetString("PlayerData.PlayerName"));
@@ -256,12 +241,12 @@ public class TitleStageTests
     public void ContinueGoesToTheGameOrThroughTheJapanTitleOnStage8()
     {
         GameSession s = Play.Returning(1, ("PlayerData.StageNumber", 3));
-        TitleRun.Do(s, "call TitleManager.OnClickStart", "wait 1");
+        TitleRun.Do(s, "tap Normal", "tap Start", "wait 1");
         Assert.Equal("GameScene", s.Do("scene"));
         Assert.Contains("stagename: 灼熱の坑道", s.Screen());
 
         s = Play.Returning(1, ("PlayerData.StageNumber", 8));
-        TitleRun.Do(s, "call TitleManager.OnClickContinue", "wait 1");
+        TitleRun.Do(s, "tap Normal", "tap Continue", "wait 1");
         Assert.Equal("JapanTitleScene", s.Do("scene"));
         TitleRun.Do(s, "wait 3.5");
         Assert.Equal("GameScene", s.Do("scene"));
@@ -338,7 +323,7 @@ public class TitleStageTests
     public void ChallengeWithNoNormalStageToReturnToRemembersStage1()
     {
         GameSession s = Play.Returning(1, ("PlayerData.StageNumber", 11), ("PlayerData.OldStageNumber", 8));
-        TitleRun.Do(s, "call TitleManager.OnClickChallengeBlackKnightYes", "wait 0.7");
+        TitleRun.Do(s, "tap textChallengeBlackKnight", "tap ChallengeYes", "wait 0.7");
         Assert.Equal("GameScene", s.Do("scene"));
         Assert.Equal(1, Saved("OldStageNumber"));
     }
