@@ -29,13 +29,11 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+            return new Sprite { rect = rect, name = texture != null ? texture.name : "" };
         }
     }
 
@@ -64,16 +62,12 @@ namespace UnityEngine
         public float volume = 1f;
         public bool loop;
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = clip != null;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 
@@ -302,11 +296,6 @@ namespace UnityEngine
     /// <summary>Virtual time, advanced by EngineHost.Frame.</summary>
     public static class Time
     {
-        public static float time
-        {
-            get { return (float)Engine.time; }
-        }
-
         public static float deltaTime { get; internal set; }
     }
 

@@ -70,11 +70,6 @@ namespace UnityEngine
         /// <summary>
         /// Copies the object; a GameObject or Component copies its whole hierarchy (see Instantiation).
         /// </summary>
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiation.Copy(original, null, false);
-        }
-
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
             return (T)Instantiation.Copy(original, parent, worldPositionStays);

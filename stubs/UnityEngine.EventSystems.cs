@@ -34,10 +34,9 @@ namespace UnityEngine.EventSystems
     public abstract class UIBehaviour : MonoBehaviour
     {    }
 
-    /// <summary>The scene's event system object; none is needed, so current may stay null.</summary>
+    /// <summary>The scene's event system object; none is needed.</summary>
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
     }
 
     public class BaseEventData

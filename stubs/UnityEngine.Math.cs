@@ -146,7 +146,6 @@ namespace UnityEngine
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
@@ -188,7 +187,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int v) { return Math.Abs(v); }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
         public static float Max(float a, float b) { return a > b ? a : b; }
@@ -210,11 +208,6 @@ namespace UnityEngine
         public static void InitState(int seed)
         {
             rng = new System.Random(seed);
-        }
-
-        public static float value
-        {
-            get { return (float)rng.NextDouble(); }
         }
 
         public static int Range(int minInclusive, int maxExclusive)

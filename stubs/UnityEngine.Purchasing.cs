@@ -67,16 +67,14 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
             this.storeSpecificId = id;
-            this.type = type;
         }
 
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class Product
@@ -139,7 +137,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            definitions.Add(new ProductDefinition(id, type));
+            definitions.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -175,7 +173,7 @@ namespace UnityEngine.Purchasing
             return paid;
         }
 
-        private class Store : IStoreController, IExtensionProvider, IAppleExtensions
+        private class Store : IStoreController, IExtensionProvider
         {
             private readonly IStoreListener listener;
 
@@ -204,14 +202,6 @@ namespace UnityEngine.Purchasing
             public T GetExtension<T>() where T : class
             {
                 return this as T;
-            }
-
-            /// <summary>
-            /// Nothing was ever bought from this store, so nothing is restored.
-            /// </summary>
-            public void RestoreTransactions(Action<bool> callback)
-            {
-                callback(true);
             }
         }
     }
