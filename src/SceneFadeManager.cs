@@ -27,20 +27,12 @@ public class SceneFadeManager : MonoBehaviour
     {
         instance = this;
 
-        Transform overlay = transform.Find("FadeOverlay");
-        if (overlay == null)
-        {
-            GameObject obj = new GameObject("FadeOverlay");
-            obj.transform.SetParent(transform, false);
-            imageOverlay = obj.AddComponent<Image>();
-            imageOverlay.rectTransform.anchorMin = Vector2.zero;
-            imageOverlay.rectTransform.anchorMax = Vector2.one;
-            imageOverlay.rectTransform.sizeDelta = Vector2.zero;
-        }
-        else
-        {
-            imageOverlay = overlay.GetComponent<Image>();
-        }
+        GameObject obj = new GameObject("FadeOverlay");
+        obj.transform.SetParent(transform, false);
+        imageOverlay = obj.AddComponent<Image>();
+        imageOverlay.rectTransform.anchorMin = Vector2.zero;
+        imageOverlay.rectTransform.anchorMax = Vector2.one;
+        imageOverlay.rectTransform.sizeDelta = Vector2.zero;
         imageOverlay.transform.SetAsLastSibling();
         SetAlpha(0f);
         imageOverlay.gameObject.SetActive(false);
@@ -84,10 +76,7 @@ public class SceneFadeManager : MonoBehaviour
         SetAlpha(to);
         // 明るくなったらタップを通す
         imageOverlay.gameObject.SetActive(to > 0f);
-        if (done != null)
-        {
-            done();
-        }
+        done();
     }
 
     private void SetAlpha(float alpha)

@@ -69,9 +69,6 @@ public class UIDialog : MonoBehaviour
     {
         gameObject.SetActive(false);
         Destroy(gameObject);
-        if (callback != null)
-        {
-            callback(dialogId, result);
-        }
+        callback(dialogId, result);
     }
 }
