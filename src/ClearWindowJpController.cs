@@ -1,3 +1,4 @@
+using com.norriria.gameworks;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
@@ -434,7 +435,7 @@ public class ClearWindowJpController : MonoBehaviour {
         this.soundManager.StopBGM();
 
         this.EnableLockWindow(true);
-        com.norriria.gameworks.GameAdManager.Instance.ShowVideo(() => OnCallbackInterstitialAd(true), () => OnCallbackInterstitialAd(false));
+        GameAdManager.Instance.ShowVideo(() => OnCallbackInterstitialAd(true), () => OnCallbackInterstitialAd(false));
     }
 
     // 動画再生終了のコールバック（GameAdManagerから呼ばれる）

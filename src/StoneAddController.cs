@@ -134,7 +134,7 @@ public class StoneAddController : MonoBehaviour
 
     public void OnClickWatchAdMovie()
     {
-        GameAdManager.Instance.ShowVideo(AddCrystalByWatchMovie, () => Debug.Log("OnClickWatchAdMovie: video failed"));
+        GameAdManager.Instance.ShowVideo(AddCrystalByWatchMovie, () => Debug.Log("视频失败"));
     }
 
     public void AddCrystalByWatchMovie()
