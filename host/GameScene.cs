@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// GameScene (GAPS 5.4-5.6): the logic roots, the game canvas (field, status bar, cards, windows, bottom
+/// GameScene: the logic roots, the game canvas (field, status bar, cards, windows, bottom
 /// buttons, then the panels that block what lies below them), the dialog canvas, the fade, the prefabs.
 /// </summary>
 public partial class SceneBuilder
@@ -158,7 +158,7 @@ public partial class SceneBuilder
             o.Value.SetActive(false);
         }
 
-        // Awake order (GAPS 5.5): tables, PlayerData, the canvas (UIUpDate, FadeWindow) without the windows whose
+        // Awake order: tables, PlayerData, the canvas (UIUpDate, FadeWindow) without the windows whose
         // Awake asks for BattleEvent, the events, GameEventManager, those windows, then the cards' manager.
         GameObject[] late = { named["ItemWindow"], named["EquipWindow"], named["clearWindowJp"].transform.parent.gameObject };
         foreach (GameObject go in late)
@@ -173,7 +173,7 @@ public partial class SceneBuilder
 
     /// <summary>
     /// The item or equip window ("Item"/"Equip"): its controller on it, the tabs, the buttons and the 6x5 cells
-    /// {kind}{col}_{row} (GAPS 5.4).
+    /// {kind}{col}_{row}.
     /// </summary>
     private void GridWindow<TController, TSelect>(string kind, string field) where TController : Component where TSelect : Component
     {
@@ -205,7 +205,7 @@ public partial class SceneBuilder
         }
     }
 
-    /// <summary>The shop window (GAPS 5.4): the sell button and cells Item1_2..Item6_2, Equip1_3..Equip6_3 for the shop.</summary>
+    /// <summary>The shop window: the sell button and cells Item1_2..Item6_2, Equip1_3..Equip6_3 for the shop.</summary>
     private void ShopWindow()
     {
         GameObject window = Named("ShopWindow", named["CanvasGame"]);
@@ -223,7 +223,7 @@ public partial class SceneBuilder
 
     /// <summary>
     /// The warp window under an always-active WarpWindowController: per stage 1..6 a row with "Stage_0Nname"
-    /// and the two buttons (their labels StageNN, StageNNhalf); stages 7..10 a button each (GAPS 5.4).
+    /// and the two buttons (their labels StageNN, StageNNhalf); stages 7..10 a button each.
     /// </summary>
     private void WarpWindow()
     {
@@ -326,7 +326,7 @@ public partial class SceneBuilder
         Btn(entry, "NameEntryButton", "NameEntryButtonText", O + "OnCkickNameEntryOk");
     }
 
-    /// <summary>The card prefab (GAPS 5.6): Image, CardStatus, CardUseCheck and a child "CardRect" Image.</summary>
+    /// <summary>The card prefab: Image, CardStatus, CardUseCheck and a child "CardRect" Image.</summary>
     private void CardPrefab()
     {
         GameObject card = Prefab("CardPrefab");
@@ -352,7 +352,7 @@ public partial class SceneBuilder
         Set(Add<T>(cell, true), field, owner);
     }
 
-    /// <summary>GameScene's sharing (GAPS 5.5) and placement, as "key=value" pairs.</summary>
+    /// <summary>GameScene's sharing and placement, as "key=value" pairs.</summary>
     private void GameSceneTables()
     {
         perComponent.UnionWith(("cursorObject textItemDescription textTabItem textTabEquip lockScreenForPurchase textLockScreen " +

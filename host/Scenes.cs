@@ -43,7 +43,7 @@ public partial class SceneBuilder
         return input;
     }
 
-    /// <summary>The how-to prefab: TutorialManager and pages tutorial01..04 with their buttons (no scene references: 6.41).</summary>
+    /// <summary>The how-to prefab: TutorialManager and pages tutorial01..04 with their buttons (no scene references).</summary>
     private GameObject HowTo()
     {
         GameObject root = Prefab("HowTo");
