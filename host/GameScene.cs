@@ -153,7 +153,7 @@ public partial class SceneBuilder
         Finish("ToutchCancelPanel", "ButtonScreen", "ButtonNextMessage", "OptionButtonScreen", "TutorialLockPanel", "SkillWindow",
             "ShopWindow", "WarpWindow", "gameOverWindow", "BuyStone", "clearWindow", "clearWindowJp", "StoneAddWindow",
             "optionWindow", "dialogWindow", "nameEntryWindow", "badStatusBasePanel", "ItemConfirmButton_L", "ItemConfirmButton_R",
-            "EquipConfirmButton_L", "EquipConfirmButton_R", "ItemGetButton", "TresureCancelButton");
+            "EquipConfirmButton_L", "EquipConfirmButton_R", "ItemGetButton", "TresureCancelButton", "LeftButton", "RightButton");
         // The clear window's new-record mark is a fixed label.
         Set(Add<StringLoad>(named["textNewRecord"], true), "stringId", Str.CWJC_NEW_RECORD);
         foreach (KeyValuePair<(Component, string), GameObject> o in own.Where(o => o.Key.Item2 == "lockScreenForPurchase"))
@@ -243,7 +243,7 @@ public partial class SceneBuilder
                 row = Make(string.Format("StageRow{0:00}", n), window);
                 Make(string.Format("Stage_{0:00}name", n), row).AddComponent<Text>();
             }
-            foreach (string suffix in n <= 8 ? new[] { "", "half" } : new[] { "" })
+            foreach (string suffix in n <= 6 ? new[] { "", "half" } : new[] { "" })
             {
                 string label = string.Format("Stage{0:00}{1}", n, suffix);
                 WarpSelect select = Add<WarpSelect>(Btn(row, label + "Button", label, "WarpSelect.OnClick"), true);

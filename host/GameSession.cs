@@ -99,16 +99,22 @@ public class GameSession
 
     /// <summary>
     /// Every active Text (non-empty) and every active Image whose sprite tells something, in hierarchy order,
-    /// one per line as "path: text" or "path: [sprite]".
+    /// one per line as "path: text" or "path: [sprite]"; a label not in the scenes' plain white adds its colour, and
+    /// an active button that shows nothing under it is listed as "path: (button)" with its empty label's colour.
     /// </summary>
     public string Screen()
     {
         List<string> lines = new List<string>();
+        List<(int at, GameObject button)> buttons = new List<(int, GameObject)>();
         foreach (GameObject go in EngineHost.AllObjects())
         {
             if (!go.activeInHierarchy)
             {
                 continue;
+            }
+            if (go.GetComponent<UIButton>() != null)
+            {
+                buttons.Add((lines.Count, go));
             }
             Image image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.sprite != null && !image.sprite.name.EndsWith("000"))
@@ -118,10 +124,31 @@ public class GameSession
             Text text = go.GetComponent<Text>();
             if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
             {
-                lines.Add(PathOf(go) + ": " + text.text.Replace("\r", "").Replace("\n", "\\n"));
+                lines.Add(PathOf(go) + ": " + text.text.Replace("\r", "").Replace("\n", "\\n") + Colour(text));
+            }
+        }
+        // Inserted from the last, so the places noted for the earlier buttons stay right.
+        for (int i = buttons.Count - 1; i >= 0; i--)
+        {
+            string path = PathOf(buttons[i].button);
+            if (!lines.Any(l => l.StartsWith(path + ": ") || l.StartsWith(path + "/")))
+            {
+                lines.Insert(buttons[i].at, path + ": (button)" + Colour(buttons[i].button.GetComponentInChildren<Text>()));
             }
         }
         return string.Join("\n", lines);
+    }
+
+    /// <summary>" (color #RRGGBBAA)" for a label that is not white, else "".</summary>
+    private static string Colour(Text text)
+    {
+        if (text == null || text.color == Color.white)
+        {
+            return "";
+        }
+        Color c = text.color;
+        return string.Format(" (color #{0:X2}{1:X2}{2:X2}{3:X2})", (int)Math.Round(c.r * 255), (int)Math.Round(c.g * 255),
+            (int)Math.Round(c.b * 255), (int)Math.Round(c.a * 255));
     }
 
     // ---- commands ----

@@ -171,7 +171,7 @@ public class FieldRandomEventTests
         Assert.Null(Shown(screen, "RandomButton_LText"));
         screen = Run(s, "tap NormalButton_R");
         Assert.Equal("はじまりの洞窟", Shown(screen, "Stage_01name"));
-        Assert.Equal("ワープ", Shown(screen, "WarpButtonText"));
+        Assert.Equal("ワープ (color #808080FF)", Shown(screen, "WarpButtonText"));
     }
 
     [Fact]
@@ -290,11 +290,11 @@ public class FieldRandomEventTests
     {
         GameSession s = Enter(1);
         string screen = Press(s, "Blacksmith", "wait 0.5");
-        Assert.Equal("たのむ", Shown(screen, "EquipButtonText"));
+        Assert.Equal("たのむ (color #808080FF)", Shown(screen, "EquipButtonText"));
         screen = Run(s, "tap RandomButton_R", "wait 1.5");
         Assert.Equal("どうする？", Shown(screen, "MainText"));
         // The window left open is closed by its menu button; opened again it is the plain equipment window.
-        Assert.Equal("すてる", Shown(Run(s, "tap ItemButton", "tap ItemButton", "tap ItemChangeButton2"), "EquipDisposeButtonText"));
+        Assert.Equal("すてる (color #808080FF)", Shown(Run(s, "tap ItemButton", "tap ItemButton", "tap ItemChangeButton2"), "EquipDisposeButtonText"));
     }
 
     [Fact]
@@ -424,7 +424,7 @@ public class FieldTreasureTests
         Assert.Equal("クリスタルを　かう", Shown(screen, "ItemGetButtonText"));
         Assert.StartsWith("! blocked by", s.Do("tap TresureButton_L"));
         screen = Run(s, "tap ItemGetButton");
-        Assert.Equal("クリスタル　30こ", Shown(screen, "StoneBuyChoice01"));
+        Assert.Equal("クリスタル　30こ (color #00FF00FF)", Shown(screen, "StoneBuyChoice01"));
 
         // Closed unpaid: the chest still waits for crystals.
         screen = Run(s, "tap StoneCancelButton", "wait 0.5");
@@ -449,7 +449,7 @@ public class FieldTreasureTests
         Assert.Equal("せいりする", Shown(screen, "ItemGetButtonText"));
         Assert.StartsWith("! blocked by", s.Do("tap TresureButton_L"));
         screen = Run(s, "tap ItemGetButton", "wait 0.5");
-        Assert.Equal("すてる", Shown(screen, "DisposeButtonText"));
+        Assert.Equal("すてる (color #808080FF)", Shown(screen, "DisposeButtonText"));
 
         // Closing with the bag still full keeps the item waiting.
         screen = Run(s, "tap ItemButton", "wait 0.5");

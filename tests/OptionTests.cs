@@ -61,6 +61,7 @@ public class OptionWindowTests
         Assert.Equal(Color.white, OptionPlay.Label("textBgm3").color);
         Assert.Equal(Color.green, OptionPlay.Label("textFontNormal").color);
         Assert.Equal(Color.white, OptionPlay.Label("textFontDot").color);
+        Assert.Contains("optionWindow/Bgm1: (button) (color #00FF00FF)\nCanvasGame/OptionWindowController/optionWindow/Bgm2: (button)\n", s.Screen());
         OptionPlay.Run(s, "tap OptionButton");
         Assert.False(OptionPlay.Shown("optionWindow"));
         Assert.Contains("OptionButton/textButtonOption: オプション", s.Screen());

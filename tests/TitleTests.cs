@@ -223,6 +223,7 @@ public class TitleStoryTests
         GameSession s = Play.InGame(1, ("PlayerData.StageNumber", 6));
         TitleRun.Do(s, "call BattleEvent.DestroyedLastBoss", "wait 1");
         Assert.Equal("EndingScene", s.Do("scene"));
+        Assert.Equal("CanvasEnding/EndingButton: (button)", s.Screen());
         TitleRun.Do(s, "tap EndingButton", "wait 1");
         Assert.Equal("TitleScene", s.Do("scene"));
         Assert.Contains("textNormal: ノーマル", s.Screen());
@@ -259,6 +260,7 @@ public class TitleStageTests
         GameSession s = Play.Returning(1, ("PlayerData.StageNumber", 3));
         TitleRun.Do(s, "tap Normal");
         Assert.Contains("StageSelect/Start/textStart: スタート", s.Screen());
+        Assert.Contains("StageSelect/Coloseum2: (button)", s.Screen());
         TitleRun.Do(s, "tap BackStageSelect");
         Assert.Contains("textNormal: ノーマル", s.Screen());
         TitleRun.Do(s, "tap Normal", "tap Coloseum2", "wait 1");
