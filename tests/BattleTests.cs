@@ -237,7 +237,7 @@ public class BattleSkillTests
     public void ChaseBattleStartsWithNoBlockedSkillType()
     {
         BattleRun r = new BattleRun(3, ("Battle.SkillOldType", 1), ("CardManager.ListCardId", "11,11,11,14,15"));
-        string screen = r.Do("call RandomEvent.ChaseDecision", "wait 1");
+        string screen = r.Do("call RandomEvent.RandomEventRaise Chase", "tap RandomButton_L", "wait 1");
         Assert.Contains("あやしい　かげの　しょうたいは　洞窟盗賊だった！", screen);
         Assert.Contains("BattleButton_LText: スキル", screen);
     }
