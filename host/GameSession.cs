@@ -127,11 +127,11 @@ public class GameSession
                 lines.Add(PathOf(go) + ": " + text.text.Replace("\r", "").Replace("\n", "\\n") + Colour(text));
             }
         }
-        // Inserted from the last, so the places noted for the earlier buttons stay right.
+        // A button's own lines follow its place (depth first); inserted from the last, so the earlier places stay right.
         for (int i = buttons.Count - 1; i >= 0; i--)
         {
             string path = PathOf(buttons[i].button);
-            if (!lines.Any(l => l.StartsWith(path + ": ") || l.StartsWith(path + "/")))
+            if (!lines.Skip(buttons[i].at).Any(l => l.StartsWith(path + ": ") || l.StartsWith(path + "/")))
             {
                 lines.Insert(buttons[i].at, path + ": (button)" + Colour(buttons[i].button.GetComponentInChildren<Text>()));
             }
@@ -348,9 +348,10 @@ public class GameSession
 /// on an object it does not contain when it is a full-screen panel drawn after the object (later in depth-first
 /// hierarchy order), or an area blocker whose area holds the object. Full-screen: the panels the scenes mark
 /// (ToutchCancelPanel, windows, lock screens, FadeWindow while not transparent), the SceneFadeManager's
-/// FadeOverlay, UIDialog, the how-to copies and the ad stand-in's playing video (AdVideo). Area: ButtonScreen (the bottom buttons before it), CardScreen
-/// (the cards), OptionButtonScreen (the option button), the treasure's ItemGetButton and TresureCancelButton (the
-/// bottom-left and bottom-right buttons they stand over) and the tutorial locks (each its control area).
+/// FadeOverlay, UIDialog, the how-to copies and the ad stand-in's playing video (AdVideo). Area: ButtonScreen (the
+/// bottom buttons before it), CardScreen (the cards), OptionButtonScreen (the option button), the treasure's
+/// ItemGetButton and TresureCancelButton (the bottom-left and bottom-right buttons they stand over) and the tutorial
+/// locks (each its control area).
 /// </summary>
 public static class Blocking
 {
