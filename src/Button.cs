@@ -228,7 +228,11 @@ public class Button : MonoBehaviour
         }
         else
         {
-            ItemButton.GetComponent<Image>().sprite = Resources.Load<Sprite>(imagePath + "Cancelbutton");
+            // The tab closed the equip window and every other window is closed, so as in
+            // ItemButtonClick shop mode ends and the item button gets its normal icon back.
+            _NormalEvent.ItemWindow.GetComponent<ItemWindowController>().IsShop = false;
+            _NormalEvent.EquipWindow.GetComponent<EquipWindowController>().IsShop = false;
+            ItemButton.GetComponent<Image>().sprite = Resources.Load<Sprite>(imagePath + "Itembutton");
         }
     }
 
