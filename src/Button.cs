@@ -279,6 +279,8 @@ public class Button : MonoBehaviour
     {
         soundManager.PlaySE(SoundManager.SE.ButtonPush);
         _NormalEvent.ItemWindow.SetActive(false);
+        _NormalEvent.EquipWindow.SetActive(false);
+        _NormalEvent.StatusWindow.SetActive(false);
         _WarpWindowController.WarpWindow.SetActive(false);
         _StoneAddController.StoneAddWindow.SetActive(false);
         _NormalEvent.SkillWindow.SetActive(false);
