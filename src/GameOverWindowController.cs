@@ -234,7 +234,6 @@ public class GameOverWindowController : MonoBehaviour
         if (playerData.CristalCount < countRestartCrystal)
         {
             StartCoroutine( ShowErrorMsg(StringData.Get(Str.GOWC_NO_STONE) ));
-            _NormalEvent.EnableInput();
             return;
         }
         // Set before spending so a second tap cannot charge twice.
