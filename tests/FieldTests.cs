@@ -505,6 +505,17 @@ public class FieldShopTests
         Assert.Equal("1000", Shown(screen, "goldText"));
         Assert.NotNull(Shown(screen, "Item1_2"));
     }
+
+    [Fact]
+    public void AnEmptyWornSlotIsNotSoldButTheWornClubIs()
+    {
+        GameSession s = Enter(47, ("PlayerData.GoldCount", 100));
+        Run(s, "tap NormalButton_L", "wait 3", "tap ShopButton_L", "wait 1", "tap SellButton", "tap ItemChangeButton2", "tap Equip2_0");
+        Assert.Equal("! not interactable: EquipButton", s.Do("tap EquipButton"));
+        string screen = Run(s, "tap Equip1_0", "tap EquipButton");
+        Assert.Equal("「まいど　ありがとう！」", Shown(screen, "EquipWindow/textItemDescription"));
+        Assert.Equal("108", Shown(screen, "goldText"));
+    }
 }
 
 public class FieldSpecialStageTests
