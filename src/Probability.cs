@@ -21,9 +21,9 @@ public static class Probability
     {
         // 小数点以下の桁数取得
         int keisuuLength;
-        // The digit count comes from the float's string form, so it depends on the current
-        // culture's decimal separator and on float rounding.
-        string numStr = percent.ToString();
+        // The digit count comes from the float's invariant string form (always a '.' separator),
+        // so it depends on float rounding.
+        string numStr = percent.ToString(System.Globalization.CultureInfo.InvariantCulture);
         var index = numStr.IndexOf(".");
         if (index > 0)
         {
