@@ -408,11 +408,11 @@ public class BattleEvent : MonoBehaviour
         }
         else if (enemy == BattleEvent.EnemyType.Rare)
         {
-            enemyId = getCrossEnemyId(Floor);
+            enemyId = getRareEnemyId(Floor);
         }
         else if (enemy == BattleEvent.EnemyType.Cross)
         {
-            enemyId = getRareEnemyId(Floor);
+            enemyId = getCrossEnemyId(Floor);
         }
         else if (enemy == BattleEvent.EnemyType.Cemetary)
         {

@@ -94,7 +94,7 @@ public class BattleEncounterTests
     {
         BattleRun r = new BattleRun(18);
         string screen = r.Advance(1.5f);
-        Assert.Contains("[Monster130]", screen);
+        Assert.Contains("[Monster120]", screen);
         Assert.Contains("洞窟金色スライムが　あらわれた！", screen);
     }
 
@@ -579,11 +579,11 @@ public class BattleMonsterActionTests
     [Fact]
     public void FleeingMonsterLeavesTheFieldWithNoReward()
     {
-        BattleRun r = new BattleRun(2, Resume(130, 7, 6, 40, 10, 0, "11,12,13,14,15"));
+        BattleRun r = new BattleRun(2, Resume(120, 7, 6, 40, 10, 0, "11,12,13,14,15"));
         r.Do("drag card3 0 300");
         r.Until("洞窟金色スライムは　にげだした！");
         string screen = r.Until("どうする？");
-        Assert.DoesNotContain("[Monster130]", screen);
+        Assert.DoesNotContain("[Monster120]", screen);
         Assert.Contains("NormalButton_LText: すすむ", screen);
         Assert.Contains("goldText: 30", screen);
         Assert.False(BattleRun.Battle.IsInBattle);

@@ -228,7 +228,7 @@ public class FieldRandomEventTests
     {
         GameSession s = Enter(1);
         string screen = Press(s, "Chase", "wait 0.5");
-        Assert.StartsWith("[Monster12", Shown(screen, "Monster"));
+        Assert.StartsWith("[Monster13", Shown(screen, "Monster"));
         Assert.Equal("にげる", Shown(screen, "BattleButton_RText"));
 
         s = Enter(2);
