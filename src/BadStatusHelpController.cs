@@ -137,12 +137,15 @@ public class BadStatusHelpController : MonoBehaviour
     /// </summary>
     private string GetMessage(Type type)
     {
-        // Confuse has no format, so its description stays empty.
         string ret = string.Empty;
 
         switch (type)
         {
             case Type.Confuse:
+                ret = string.Format(
+                    StringData.Get(Str.BSHC_CONFUSE),
+                    (playerData.CountConfuse),
+                    (playerData.MaxTurnConfuse));
                 break;
 
             case Type.Bleed:
