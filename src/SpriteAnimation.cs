@@ -55,8 +55,8 @@ public class SpriteAnimation : MonoBehaviour
             {
             if (currentClip < clip.Length)
             {
-                // Each frame waits before the next sprite is set. On the first pass the wait is
-                // intervals[0] while clip[0] is already showing from ShowAnimationObject.
+                // clip[currentClip] is showing (clip[0] from ShowAnimationObject) and stays for its
+                // own interval before the next sprite is set.
                 yield return new WaitForSeconds(intervals[currentClip]);
 
             }
@@ -69,11 +69,12 @@ public class SpriteAnimation : MonoBehaviour
                 break;
             }
 
+            currentClip += 1;
             //画像が最後までいったら判定
             if (currentClip >= clip.Length)
             {
-                // When looping, the wrap happens without a wait, so the last frame's interval is
-                // followed at once by clip[0].
+                // The last frame has had its interval: a loop goes on with clip[0], otherwise the
+                // playback ends.
                 if (isLoop)
                 {
                     currentClip = 0;
@@ -87,7 +88,6 @@ public class SpriteAnimation : MonoBehaviour
             //=====クセ有
             animTargetImage.sprite = clip[currentClip];
             animTargetImage.SetNativeSize();
-            currentClip += 1;
             //=====クセ有
         }
         if (onFinished != null)

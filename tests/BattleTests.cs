@@ -523,9 +523,19 @@ public class BattleAnimationTests
         BattleRun r = new BattleRun(3);
         r.Advance(5f);
         string screen = r.Do("drag card4 0 300");
-        Assert.Contains("attackAnimeMagic/Image: [attackAnimeMagic_01]", screen);
+        Assert.Contains("attackAnimeMagic/Image: [attackAnimeMagic_02]", screen);
         screen = r.Do("wait 1");
         Assert.DoesNotContain("attackAnimeMagic", screen);
+    }
+
+    [Fact]
+    public void SpellEffectShowsEachFrameForItsInterval()
+    {
+        BattleRun r = new BattleRun(3);
+        r.Advance(5f);
+        r.Do("drag card4 0 300");
+        Assert.Contains("attackAnimeMagic/Image: [attackAnimeMagic_03]", r.Do("wait 0.1"));
+        Assert.Contains("attackAnimeMagic/Image: [attackAnimeMagic_04]", r.Do("wait 0.15"));
     }
 }
 
