@@ -49,6 +49,7 @@ public class SpriteAnimation : MonoBehaviour
             }
 
             currentClip = 0;
+            isBreak = false;
             ShowAnimationObject();
 
             while (true)
@@ -61,8 +62,8 @@ public class SpriteAnimation : MonoBehaviour
 
             }
 
-            // A stop is seen only after the current wait ends, and the flag is cleared so the next
-            // playback runs normally.
+            // A stop is seen only after the current wait ends; the flag is cleared here and at the
+            // start, so a stop while nothing plays does not end the next playback.
             if (isBreak)
             {
                 isBreak = false;
