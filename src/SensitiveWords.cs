@@ -57,6 +57,11 @@ public class SensitiveWords : MonoBehaviour {
             print(SentiWords);
         }
 
+        //词库加载完后再检测已显示的名字
+        if (nameinfo != null)
+        {
+            changeName(nameinfo.text);
+        }
 
 
     }
