@@ -56,6 +56,7 @@ public class SensitiveWords : MonoBehaviour {
             SentiWords = www.text.Split('|');
             print(SentiWords);
         }
+        www.Dispose();
 
         //词库加载完后再检测已显示的名字
         if (nameinfo != null)
