@@ -9,8 +9,7 @@ using PreviewLabs;
 public class SoundManager : MonoBehaviour
 {
     /// <summary>
-    /// Filled on first GetInstance call, or by Awake only when GetInstance has not found it yet;
-    /// Awake uses it to detect a second copy.
+    /// Filled by Awake, or by an earlier GetInstance call; Awake uses it to detect a second copy.
     /// </summary>
     private static SoundManager instance = null;
 
@@ -185,13 +184,14 @@ public class SoundManager : MonoBehaviour
     {
         // A second SoundManager, for example from a reloaded scene, removes itself so clips and
         // volume stay with the first one.
-        if (instance != null)
+        if (instance != null && instance != this)
         {
             // 既にインスタンスが存在する場合は破棄
             Destroy(gameObject);
             Debug.Log("SoundManager is already exist! This object was destroyed.");
             return;
         }
+        instance = this;
 
         // このオブジェクトをロード対象外をする
         DontDestroyOnLoad(gameObject);
