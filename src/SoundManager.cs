@@ -333,10 +333,10 @@ public class SoundManager : MonoBehaviour
 
     IEnumerator StartFadeOutBGM(float interval)
     {
-        // Step size per tick is taken from the volume level. For example, volume 3, interval 1 and
-        // tick 0.025 give 40 ticks of 0.075 each.
-        float minusVolume = volume / (interval / intervalFadeTick);
-        float vol = volume;
+        // Fades from the BGM source volume the Volume setter gives. For example, volume 3, rate 1,
+        // interval 1 and tick 0.025 give 40 ticks of 0.025 each.
+        float vol = (1.0f / MaxVolume) * volume * volumeRateBGM;
+        float minusVolume = vol / (interval / intervalFadeTick);
         while (vol > 0)
         {
             vol = Mathf.Max(vol - minusVolume, 0);
