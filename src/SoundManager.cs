@@ -299,7 +299,11 @@ public class SoundManager : MonoBehaviour
     public void RestartBGM()
     {
         // Replays the last recorded track from the start. If nothing was played yet, oldBGM is
-        // Max, which indexes past the BGM array.
+        // Max and there is nothing to replay.
+        if (oldBGM == BGM.Max)
+        {
+            return;
+        }
         PlayBGM(oldBGM, true);
     }
 
