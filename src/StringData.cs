@@ -48,7 +48,7 @@ public class StringData : MonoBehaviour
     {
         // Keeps only the first instance across scene loads; later copies destroy themselves before
         // loading data.
-        if (instance != null)
+        if (instance != null && instance != this)
         {
             Destroy(gameObject);
             Debug.Log("StringData is already exist! This object was destroyed.");
@@ -57,6 +57,7 @@ public class StringData : MonoBehaviour
         else
         {
             // Survives scene changes so the cached instance and chosen language stay valid.
+            instance = this;
             DontDestroyOnLoad(gameObject);
         }
 
