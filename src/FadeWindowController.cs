@@ -76,11 +76,12 @@ public class FadeWindowController : MonoBehaviour
         float plus = percent / count;
         for (int i = 0; i < count; ++i)
         {
-            // Alpha climbs from 0 and stops one step short of percent, e.g. 0.7 over 20 steps ends
-            // at 0.665.
+            // Alpha climbs from 0 and the loop stops one step short of percent, e.g. 0.7 over 20
+            // steps ends at 0.665, so percent is set after it.
             SetFadeAlpha(plus * i);
             yield return new WaitForSeconds(intervalTick);
         }
+        SetFadeAlpha(percent);
     }
 
     public void Hide( float interval = intervalDefaultFade )
@@ -99,7 +100,7 @@ public class FadeWindowController : MonoBehaviour
 
     IEnumerator StartFadeIn(float interval, OnCallback callback)
     {
-        // Fades from the current alpha, so a fade-out that reached 0.665 fades down from there.
+        // Fades from the current alpha, so a fade-out that reached 0.7 fades down from there.
         float alpha = imageBG.color.a;
 
         gameObject.SetActive(true);
