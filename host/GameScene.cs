@@ -370,8 +370,11 @@ public partial class SceneBuilder
             "EquipWindowController.textButtonEquip=EquipButtonText EquipWindowController.textButtonDrop=EquipDisposeButtonText " +
             "TutorialController.ItemWindowMessage=ItemMainText TutorialController.EquipWindowMessage=EquipMainText " +
             "ClearWindowJpController.buttonItem=ItemButton ClearWindowJpController.buttonStatus=StatusButton " +
-            "ClearWindowJpController.optionButtonScreen=OptionButtonScreen BadStatusHelpController.iconCurse=iconDeadCurse " +
+            "ClearWindowJpController.optionButtonScreen=OptionButtonScreen " +
             "TresureEvent.CancelButton=TresureCancelButton TresureEvent.CancelButtonText=TresureCancelButtonText");
+        // The help panel shows icons of its own, one at a time, not the status bar's.
+        Pairs(alias, string.Join(" ", new[] { "Confuse", "Bleed", "Poison", "Paralysis", "Stone", "Curse" }
+            .Select(n => "BadStatusHelpController.icon" + n + "=helpIcon" + n)));
         named["canvasScaler"] = named["CanvasGame"];
         Pairs(place, string.Join(" ", StatusBarFields.Select(f => f + "=StatusBar")) + " MainText=MainMessageWindow " +
             "SkillMainText=SkillMessageWindow ItemMainText=ItemMessageWindow StatusMainText=StatusMessageWindow " +

@@ -84,8 +84,13 @@ public class BadStatusHelpController : MonoBehaviour
         soundManager.PlaySE(SoundManager.SE.ButtonPush);
 
         string msg = GetMessage((Type)type);
-        // The icon is looked up here but not used by this method.
         GameObject icon = GetIconObject((Type)type);
+
+        // 該当するアイコンだけを表示する
+        foreach (GameObject obj in new GameObject[] { iconConfuse, iconBleed, iconPoison, iconParalysis, iconStone, iconCurse })
+        {
+            obj.SetActive(obj == icon);
+        }
 
         textDescription.text = msg;
         badStatusBasePanel.SetActive(true);
