@@ -84,8 +84,13 @@ public class BadStatusHelpController : MonoBehaviour
         soundManager.PlaySE(SoundManager.SE.ButtonPush);
 
         string msg = GetMessage((Type)type);
-        // The icon is looked up here but not used by this method.
         GameObject icon = GetIconObject((Type)type);
+
+        // 該当するアイコンだけを表示する
+        foreach (GameObject obj in new GameObject[] { iconConfuse, iconBleed, iconPoison, iconParalysis, iconStone, iconCurse })
+        {
+            obj.SetActive(obj == icon);
+        }
 
         textDescription.text = msg;
         badStatusBasePanel.SetActive(true);
@@ -137,12 +142,15 @@ public class BadStatusHelpController : MonoBehaviour
     /// </summary>
     private string GetMessage(Type type)
     {
-        // Confuse has no format, so its description stays empty.
         string ret = string.Empty;
 
         switch (type)
         {
             case Type.Confuse:
+                ret = string.Format(
+                    StringData.Get(Str.BSHC_CONFUSE),
+                    (playerData.CountConfuse),
+                    (playerData.MaxTurnConfuse));
                 break;
 
             case Type.Bleed:

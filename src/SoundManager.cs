@@ -9,8 +9,7 @@ using PreviewLabs;
 public class SoundManager : MonoBehaviour
 {
     /// <summary>
-    /// Filled on first GetInstance call, or by Awake only when GetInstance has not found it yet;
-    /// Awake uses it to detect a second copy.
+    /// Filled by Awake, or by an earlier GetInstance call; Awake uses it to detect a second copy.
     /// </summary>
     private static SoundManager instance = null;
 
@@ -185,13 +184,14 @@ public class SoundManager : MonoBehaviour
     {
         // A second SoundManager, for example from a reloaded scene, removes itself so clips and
         // volume stay with the first one.
-        if (instance != null)
+        if (instance != null && instance != this)
         {
             // 既にインスタンスが存在する場合は破棄
             Destroy(gameObject);
             Debug.Log("SoundManager is already exist! This object was destroyed.");
             return;
         }
+        instance = this;
 
         // このオブジェクトをロード対象外をする
         DontDestroyOnLoad(gameObject);
@@ -299,7 +299,11 @@ public class SoundManager : MonoBehaviour
     public void RestartBGM()
     {
         // Replays the last recorded track from the start. If nothing was played yet, oldBGM is
-        // Max, which indexes past the BGM array.
+        // Max and there is nothing to replay.
+        if (oldBGM == BGM.Max)
+        {
+            return;
+        }
         PlayBGM(oldBGM, true);
     }
 
@@ -333,10 +337,10 @@ public class SoundManager : MonoBehaviour
 
     IEnumerator StartFadeOutBGM(float interval)
     {
-        // Step size per tick is taken from the volume level. For example, volume 3, interval 1 and
-        // tick 0.025 give 40 ticks of 0.075 each.
-        float minusVolume = volume / (interval / intervalFadeTick);
-        float vol = volume;
+        // Fades from the BGM source volume the Volume setter gives. For example, volume 3, rate 1,
+        // interval 1 and tick 0.025 give 40 ticks of 0.025 each.
+        float vol = (1.0f / MaxVolume) * volume * volumeRateBGM;
+        float minusVolume = vol / (interval / intervalFadeTick);
         while (vol > 0)
         {
             vol = Mathf.Max(vol - minusVolume, 0);
