@@ -663,7 +663,7 @@ public class RandomEvent : MonoBehaviour
         else
         {
             // 戦闘.
-            _eventType = RandomEvent.EventType.EventEnd;
+            _eventType = RandomEvent.EventType.EventBattle;
             // The statue is hidden and the button screen is turned off so that the battle view
             // takes over.
             Godstatue.SetActive(false);

@@ -268,6 +268,10 @@ public class FieldRandomEventTests
         screen = Press(s, "Godstatue");
         Assert.Equal("[Monster181]", Shown(screen, "Monster"));
         Assert.Equal("にげる", Shown(screen, "BattleButton_RText"));
+        // As in the chaser's and the cemetery's battles, the right button leads back to the walk, not to the warp.
+        screen = Run(s, "wait 3", "tap RandomButton_R", "wait 1");
+        Assert.Null(Shown(screen, "WarpMainText"));
+        Assert.Equal("すすむ", Shown(screen, "NormalButton_LText"));
     }
 
     [Fact]
