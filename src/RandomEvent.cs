@@ -850,6 +850,7 @@ public class RandomEvent : MonoBehaviour
     {
         DeadMan02.SetActive(false);
         DeadMan03.SetActive(false);
+        Gold.SetActive(false);
         Stone.SetActive(false);
         // The left button is enabled again before it is hidden, so it is usable the next time an
         // event shows it.
