@@ -327,7 +327,8 @@ public class CardManager : MonoBehaviour
             cardIdStr = PlayerPrefs.GetString(KEY_LIST_CARD_ID, string.Empty);
 
             // unity5.6時代のキーにデータがあったということは、そっちに保存する
-            Save(isFlush: false, isJapanStageReplace: false);
+            PreviewLabs.PlayerPrefs.SetString(KEY_LIST_CARD_ID, cardIdStr);
+            PreviewLabs.PlayerPrefs.SetInt(KEY_IS_SHOW_CARD_SCREEN, Lib.GetIntValueByBool(isShow));
         }
 
         // The values read here overwrite those from the migration branch, so the current stage's

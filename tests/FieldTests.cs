@@ -56,6 +56,20 @@ public class FieldWalkTests
     }
 
     [Fact]
+    public void AHandFoundOnlyInTheOldStoreIsKeptOnEntering()
+    {
+        GameSession s = Play.Returning(1);
+        UnityEngine.PlayerPrefs.SetString("CardManager.ListCardId", "41,42,43,44,51");
+        UnityEngine.PlayerPrefs.SetInt("CardManager.IsShowCardScreen", 1);
+        UnityEngine.PlayerPrefs.Save();
+        string screen = Run(s, "tap Normal", "tap Start", "wait 2");
+        Assert.Equal("[Card41]", Shown(screen, "card0"));
+        Assert.Equal("[Card51]", Shown(screen, "card4"));
+        Assert.Equal("41,42,43,44,51", SavedText("CardManager.ListCardId"));
+        Assert.Equal(1, Saved("CardManager.IsShowCardScreen"));
+    }
+
+    [Fact]
     public void HalfwayMessageAtHalfTheStageLength()
     {
         GameSession s = Enter(1, ("PlayerData.MeterCount", 50));
