@@ -1811,6 +1811,9 @@ public class PlayerData : MonoBehaviour
         var isGrowthBoost = instance.IsGrowthBoost;
         PreviewLabs.PlayerPrefs.DeleteAll();
         PreviewLabs.PlayerPrefs.Save();
+        // The old PlayerPrefs is cleared too, or Load would migrate the old save back.
+        UnityEngine.PlayerPrefs.DeleteAll();
+        UnityEngine.PlayerPrefs.Save();
         Debug.LogError("PlayerData.ResetAllData: isFlush = true");
         instance.Load();
 

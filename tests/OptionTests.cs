@@ -115,6 +115,18 @@ public class OptionWindowTests
     }
 
     [Fact]
+    public void DataResetDoesNotBringBackASaveLeftInTheOldStore()
+    {
+        GameSession s = Play.InGame(1, ("PlayerData.CristalCount", 55));
+        UnityEngine.PlayerPrefs.SetInt("PlayerData.PlayerHp", 20);
+        UnityEngine.PlayerPrefs.SetInt("PlayerData.PlayerLv", 7);
+        UnityEngine.PlayerPrefs.Save();
+        OptionPlay.Run(s, "tap OptionButton", "tap DataResetAll", "tap DialogButtonL", "wait 2");
+        Assert.Equal("i\tPlayerData.PlayerLv\t1", OptionPlay.Saved("PlayerData.PlayerLv"));
+        Assert.Equal("i\tPlayerData.CristalCount\t55", OptionPlay.Saved("PlayerData.CristalCount"));
+    }
+
+    [Fact]
     public void DataResetNoClosesTheDialogAndKeepsTheSave()
     {
         GameSession s = Play.InGame(1, ("PlayerData.PlayerLv", 7));
