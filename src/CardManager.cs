@@ -264,11 +264,11 @@ public class CardManager : MonoBehaviour
         bool isJapan = ( isJapanStageReplace && playerData.IsInChallengeStage() );
         string keyPrefix = ( isJapan ? "Jp" : string.Empty );
         PreviewLabs.PlayerPrefs.SetString(keyPrefix + KEY_LIST_CARD_ID, Lib.GetStringByIntList(this.listWorkSave));
+        PreviewLabs.PlayerPrefs.SetInt(keyPrefix + KEY_IS_SHOW_CARD_SCREEN, Lib.GetIntValueByBool(this.IsShowCardScreen()));
         if ( isFlush )
         {
             PreviewLabs.PlayerPrefs.Save();
         }
-        PreviewLabs.PlayerPrefs.SetInt(keyPrefix + KEY_IS_SHOW_CARD_SCREEN, Lib.GetIntValueByBool(this.IsShowCardScreen()));
     }
 
     /// <summary>
