@@ -228,6 +228,8 @@ public class NormalEvent : MonoBehaviour
     private bool isBossFadeExecute;
 
     private bool isStopStartTextEffect;
+    // 最後に開始したテキストエフェクトの番号
+    private int textEffectId;
 
     public void ResetFirstNormalEventFlag(){
         this.isFirstNormalEvent = true;
@@ -951,11 +953,18 @@ public class NormalEvent : MonoBehaviour
     /// <param name="text">出力先のテキスト</param>
     IEnumerator StartTextEffect(string msg, Text text)
     {
+        int id = ++textEffectId;
         //テキストエフェクトを中止するフラグを折る
         isStopStartTextEffect = true;
         //テキストエフェクトが中止完了するまで一応待つ
         text.text = string.Empty;
         yield return new WaitForSeconds(0.05f);
+        // 待っている間に後のエフェクトが始まっていれば、中止されたものとして全文を出して終える
+        if (id != textEffectId)
+        {
+            text.text = msg;
+            yield break;
+        }
         // フラグを元に戻しておく
         isStopStartTextEffect = false;
         int max = msg.Length;
@@ -1009,7 +1018,7 @@ public class NormalEvent : MonoBehaviour
             }
             charNum = 0;
             yield return new WaitForSeconds(intervalTextEffect);
-            if (isStopStartTextEffect)
+            if (isStopStartTextEffect || id != textEffectId)
             {
                 text.text = msg;
                 break;
