@@ -264,11 +264,11 @@ public class CardManager : MonoBehaviour
         bool isJapan = ( isJapanStageReplace && playerData.IsInChallengeStage() );
         string keyPrefix = ( isJapan ? "Jp" : string.Empty );
         PreviewLabs.PlayerPrefs.SetString(keyPrefix + KEY_LIST_CARD_ID, Lib.GetStringByIntList(this.listWorkSave));
+        PreviewLabs.PlayerPrefs.SetInt(keyPrefix + KEY_IS_SHOW_CARD_SCREEN, Lib.GetIntValueByBool(this.IsShowCardScreen()));
         if ( isFlush )
         {
             PreviewLabs.PlayerPrefs.Save();
         }
-        PreviewLabs.PlayerPrefs.SetInt(keyPrefix + KEY_IS_SHOW_CARD_SCREEN, Lib.GetIntValueByBool(this.IsShowCardScreen()));
     }
 
     /// <summary>
@@ -327,7 +327,8 @@ public class CardManager : MonoBehaviour
             cardIdStr = PlayerPrefs.GetString(KEY_LIST_CARD_ID, string.Empty);
 
             // unity5.6時代のキーにデータがあったということは、そっちに保存する
-            Save(isFlush: false, isJapanStageReplace: false);
+            PreviewLabs.PlayerPrefs.SetString(KEY_LIST_CARD_ID, cardIdStr);
+            PreviewLabs.PlayerPrefs.SetInt(KEY_IS_SHOW_CARD_SCREEN, Lib.GetIntValueByBool(isShow));
         }
 
         // The values read here overwrite those from the migration branch, so the current stage's

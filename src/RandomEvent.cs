@@ -663,7 +663,7 @@ public class RandomEvent : MonoBehaviour
         else
         {
             // 戦闘.
-            _eventType = RandomEvent.EventType.EventEnd;
+            _eventType = RandomEvent.EventType.EventBattle;
             // The statue is hidden and the button screen is turned off so that the battle view
             // takes over.
             Godstatue.SetActive(false);
@@ -850,6 +850,7 @@ public class RandomEvent : MonoBehaviour
     {
         DeadMan02.SetActive(false);
         DeadMan03.SetActive(false);
+        Gold.SetActive(false);
         Stone.SetActive(false);
         // The left button is enabled again before it is hidden, so it is usable the next time an
         // event shows it.

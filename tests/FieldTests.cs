@@ -56,6 +56,20 @@ public class FieldWalkTests
     }
 
     [Fact]
+    public void AHandFoundOnlyInTheOldStoreIsKeptOnEntering()
+    {
+        GameSession s = Play.Returning(1);
+        UnityEngine.PlayerPrefs.SetString("CardManager.ListCardId", "41,42,43,44,51");
+        UnityEngine.PlayerPrefs.SetInt("CardManager.IsShowCardScreen", 1);
+        UnityEngine.PlayerPrefs.Save();
+        string screen = Run(s, "tap Normal", "tap Start", "wait 2");
+        Assert.Equal("[Card41]", Shown(screen, "card0"));
+        Assert.Equal("[Card51]", Shown(screen, "card4"));
+        Assert.Equal("41,42,43,44,51", SavedText("CardManager.ListCardId"));
+        Assert.Equal(1, Saved("CardManager.IsShowCardScreen"));
+    }
+
+    [Fact]
     public void HalfwayMessageAtHalfTheStageLength()
     {
         GameSession s = Enter(1, ("PlayerData.MeterCount", 50));
@@ -268,6 +282,10 @@ public class FieldRandomEventTests
         screen = Press(s, "Godstatue");
         Assert.Equal("[Monster181]", Shown(screen, "Monster"));
         Assert.Equal("にげる", Shown(screen, "BattleButton_RText"));
+        // As in the chaser's and the cemetery's battles, the right button leads back to the walk, not to the warp.
+        screen = Run(s, "wait 3", "tap RandomButton_R", "wait 1");
+        Assert.Null(Shown(screen, "WarpMainText"));
+        Assert.Equal("すすむ", Shown(screen, "NormalButton_LText"));
     }
 
     [Fact]
