@@ -81,8 +81,7 @@ public class StoryManager : MonoBehaviour
     private Text GetTextComponent(StoryData storyData)
     {
         Transform trans = storyData.panelStory.transform.Find("StoryText");
-        Text text = (trans != null) ? trans.GetComponent<Text>() : null;
-        return text;
+        return (trans != null) ? trans.GetComponent<Text>() : null;
     }
 
     private IEnumerator ShowStory()
