@@ -73,12 +73,12 @@ public class FadeWindowController : MonoBehaviour
         // Steps are interval divided by tick, e.g. 0.5 s at 0.025 s gives 20 steps; an interval
         // shorter than one tick gives 0 steps and a division by zero.
         var count = (int)(interval / intervalTick);
-        float plus = percent / count;
+        float step = percent / count;
         for (int i = 0; i < count; ++i)
         {
             // Alpha climbs from 0 and the loop stops one step short of percent, e.g. 0.7 over 20
             // steps ends at 0.665, so percent is set after it.
-            SetFadeAlpha(plus * i);
+            SetFadeAlpha(step * i);
             yield return new WaitForSeconds(intervalTick);
         }
         SetFadeAlpha(percent);
@@ -107,11 +107,11 @@ public class FadeWindowController : MonoBehaviour
 
         var count = (int)(interval / intervalTick);
 
-        float plus = alpha / count;
+        float step = alpha / count;
 
         for (int i = 0; i < count; ++i)
         {
-            SetFadeAlpha(Mathf.Max(0.0f, alpha - (plus * i)));
+            SetFadeAlpha(Mathf.Max(0.0f, alpha - (step * i)));
             yield return new WaitForSeconds(intervalTick);
         }
         // Forces full transparency since the loop ends one step above zero; the object stays
