@@ -261,7 +261,7 @@ public class EquipWindowController : MonoBehaviour
         textButtonDrop.color = isEnableDrop ? button.colorButtonTextEnable : button.colorButtonTextDisable;
     }
 
-    public void OnClickItem(GameObject gameObject, EquipItemInfo itemId)
+    public void OnClickItem(GameObject gameObject, EquipItemInfo itemInfo)
     {
         cursorObject.transform.localPosition = gameObject.transform.localPosition;
         cursorObject.SetActive(true);
@@ -279,9 +279,9 @@ public class EquipWindowController : MonoBehaviour
                 isEnableDrop = !equipLoad.isEmptyEquipSlot((EquipLoad.EquipType)equipSelect.ItemIndex);
                 break;
             case EquipSelect.Type.ItemSlot:
-                // itemId is the info passed by the clicked cell; equipSelect.ItemInfo is used
+                // itemInfo is the info passed by the clicked cell; equipSelect.ItemInfo is used
                 // elsewhere.
-                isEnableEquip = equipLoad.isCanEquipItem(itemId.Id);
+                isEnableEquip = equipLoad.isCanEquipItem(itemInfo.Id);
                 isEnableDrop = true;
                 break;
         }
@@ -308,7 +308,7 @@ public class EquipWindowController : MonoBehaviour
     /// Builds the description text; stats shown are the difference from the item worn in the same
     /// slot, so a carried sword with 12 atk against a worn one with 8 shows +4.
     /// </summary>
-    private void UpdateItemDescription(EquipItemInfo itemId, EquipSelect.Type type = EquipSelect.Type.ItemSlot )
+    private void UpdateItemDescription(EquipItemInfo itemInfo, EquipSelect.Type type = EquipSelect.Type.ItemSlot )
     {
         string equipName = StringData.Get(Str.SE_LABEL_EQUIP_NAME);
         string equipType = StringData.Get(Str.SE_LABEL_TYPE);
@@ -326,17 +326,17 @@ public class EquipWindowController : MonoBehaviour
         int cur_dex = 0;
 
 
-        if (itemId != null)
+        if (itemInfo != null)
         {
-            equipName = itemId.Name;
-            equipType = itemId.EquipData.EquipComment1;
-            equipDesc = itemId.EquipData.EquipComment2;
-            plus_atk = itemId.Atk;
-            plus_def = itemId.Def;
-            plus_mag = itemId.Mag;
-            plus_dex = itemId.EquipData.EquipAgi;
+            equipName = itemInfo.Name;
+            equipType = itemInfo.EquipData.EquipComment1;
+            equipDesc = itemInfo.EquipData.EquipComment2;
+            plus_atk = itemInfo.Atk;
+            plus_def = itemInfo.Def;
+            plus_mag = itemInfo.Mag;
+            plus_dex = itemInfo.EquipData.EquipAgi;
 
-            var curEquip = equipLoad.GetEquipSlotItem(equipLoad.GetEquipTypeByEquipItem(itemId.Id));
+            var curEquip = equipLoad.GetEquipSlotItem(equipLoad.GetEquipTypeByEquipItem(itemInfo.Id));
             // A worn item is compared against nothing, so its own values are shown unchanged.
             if (curEquip != null && type == EquipSelect.Type.ItemSlot)
             {
@@ -348,13 +348,13 @@ public class EquipWindowController : MonoBehaviour
 
             if(IsShop)
             {
-                shopComment = string.Format(StringData.Get(Str.SE_FMT_SELL_PRICE), Lib.GetColorString(colorPrice), itemId.EquipData.SellPrice);
+                shopComment = string.Format(StringData.Get(Str.SE_FMT_SELL_PRICE), Lib.GetColorString(colorPrice), itemInfo.EquipData.SellPrice);
             }
 
             if(IsBlacksmith)
             {
                 string msg = StringData.Get(Str.EWC_CAN_NOT_POWERUP);
-                if (itemId.IsCanPowerUp())
+                if (itemInfo.IsCanPowerUp())
                 {
                     msg = string.Format(StringData.Get(Str.EWC_FMT_STONE_PRICE), GetPriceBlackSmith());
                 }
@@ -439,8 +439,7 @@ public class EquipWindowController : MonoBehaviour
         // The item info is read before the list update because the selection is cleared here.
         ResetSelectCursor();
 
-        string addMsg = string.Empty;
-        ShowMessage(string.Format(StringData.Get(Str.EWC_FMT_DROP_ITEM),itemInfo.Name, addMsg));
+        ShowMessage(string.Format(StringData.Get(Str.EWC_FMT_DROP_ITEM),itemInfo.Name, string.Empty));
 
         // Changing gear in battle consumes the player's turn.
         if (battleEvent.IsInBattle)
