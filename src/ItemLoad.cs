@@ -117,9 +117,9 @@ public class ItemLoad : MonoBehaviour
 
     public void Backup()
     {
-        string str = PreviewLabs.PlayerPrefs.GetString(KEY_ITEM_DATALIST + BACKUP_SUFFIX, string.Empty);
+        string backup = PreviewLabs.PlayerPrefs.GetString(KEY_ITEM_DATALIST + BACKUP_SUFFIX, string.Empty);
         // Writes only when no backup exists yet, so the first snapshot is kept until Restore.
-        if (str.Length == 0)
+        if (backup.Length == 0)
         {
             PreviewLabs.PlayerPrefs.SetString(KEY_ITEM_DATALIST + BACKUP_SUFFIX, GetStringByIntList(listItem));
         }
@@ -218,14 +218,14 @@ public class ItemLoad : MonoBehaviour
     // 出現アイテムリストを取得する
     public List<ItemData> CreateTreasureItemList(int stageId)
     {
-		var type =  stageDataStatus.GetData(stageId).ShopItemRareLv;
+		var rareLv =  stageDataStatus.GetData(stageId).ShopItemRareLv;
 		
 		List<ItemData> list = new List<ItemData>();
 		
 		foreach(var item in _ItemStatus.listItem) {
             // Unlike equipment, items at or below the stage rarity all qualify, not just an exact
             // match.
-            if (item.ItemRare <= type)
+            if (item.ItemRare <= rareLv)
             {
                 list.Add(item);
             }
