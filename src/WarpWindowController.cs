@@ -147,16 +147,16 @@ public class WarpWindowController : MonoBehaviour
         bool isEnable = playerData.IsStageOpened(stageNumber);
         if (!isHalf)
         {
-            Text t;
+            Text nameText;
             if (stageNumber >= 7)
             {
-                t = text;
+                nameText = text;
             }
             else
             {
-                t = text.gameObject.transform.parent.parent.Find(string.Format("Stage_{0:00}name", stageNumber)).GetComponent<Text>();
+                nameText = text.gameObject.transform.parent.parent.Find(string.Format("Stage_{0:00}name", stageNumber)).GetComponent<Text>();
             }
-            t.text = (isEnable ? stageData.Name : StringData.Get(Str.WWC_UNKNOWN_DUNGEON));
+            nameText.text = (isEnable ? stageData.Name : StringData.Get(Str.WWC_UNKNOWN_DUNGEON));
         }
 
         GameObject buttonObject = text.transform.parent.gameObject;
