@@ -70,9 +70,7 @@ public class EquipLoad : MonoBehaviour
 
     public void ShowItemForBattleEnd(int itemId)
     {
-        EquipData _EquipData = _EquipStatus.GetItemData(itemId);
-
-        _EquipItemInfo = new EquipItemInfo(_EquipData, 0);
+        _EquipItemInfo = new EquipItemInfo(_EquipStatus.GetItemData(itemId), 0);
         _EquipItemInfo.SetInitPlusAtk();
         ShowItemImage();
     }
@@ -423,7 +421,6 @@ public class EquipLoad : MonoBehaviour
     /// </summary>
     public bool isCanEquipItem(int equipId)
     {
-        var data = GetEquipData(equipId);
         if (isTwoHandedWeapon(equipId))
         {
             // 武器と盾の両方を装備しているか
@@ -622,8 +619,7 @@ public class EquipLoad : MonoBehaviour
     // 出現武具リストを取得する
     public List<EquipData> CreateTreasureItemList(int stageId)
     {
-        var type = stageDataStatus.GetData(stageId).ShopItemRareLv;
-        return CreateTreasureItemListByRareLv(type);
+        return CreateTreasureItemListByRareLv(stageDataStatus.GetData(stageId).ShopItemRareLv);
     }
 
     // 出現武具リストを取得する（レアリティ一致版）
@@ -707,7 +703,7 @@ public class EquipLoad : MonoBehaviour
         if (equipItemInfo != null && 0 < equipItemInfo.EquipData.EquipAtt)
         {
             string attName = string.Empty;
-            switch ((EquipData.AttributeType)equipItemInfo.EquipData.AttackAttribute)
+            switch (equipItemInfo.EquipData.AttackAttribute)
             {
                 case EquipData.AttributeType.Fire:      attName = StringData.Get(Str.EL_ATTR_FIRE);  break;
                 case EquipData.AttributeType.Water:     attName = StringData.Get(Str.EL_ATTR_WATER);  break;
