@@ -155,10 +155,10 @@ public class EquipLoad : MonoBehaviour
 
     public void Backup()
     {
-        string str = PreviewLabs.PlayerPrefs.GetString(KEY_ITEM_DATALIST + BACKUP_SUFFIX, string.Empty);
+        string backupItems = PreviewLabs.PlayerPrefs.GetString(KEY_ITEM_DATALIST + BACKUP_SUFFIX, string.Empty);
         // Writes only when no backup exists yet, so repeated calls keep the first snapshot until
         // Restore clears it.
-        if (str.Length == 0)
+        if (backupItems.Length == 0)
         {
             PreviewLabs.PlayerPrefs.SetString(KEY_ITEM_DATALIST + BACKUP_SUFFIX, GetStringEquipItemInfoList(listItem));
             PreviewLabs.PlayerPrefs.SetString(KEY_ITEM_EQUIP_LIST + BACKUP_SUFFIX, GetStringEquipItemInfoList(new List<EquipItemInfo>(listEquip)));
@@ -200,14 +200,14 @@ public class EquipLoad : MonoBehaviour
     {
         string str = string.Empty;
 
-        foreach (EquipItemInfo _EquipItemInfo in list)
+        foreach (EquipItemInfo itemInfo in list)
         {
             if (0 < str.Length)
                 str += ",";
 
             // A null slot is written as "0:0" so empty equipment slots keep their position;
             // loading turns id 0 back into null.
-            str += (_EquipItemInfo == null) ? "0:0" : string.Format("{0}:{1}", _EquipItemInfo.Id, _EquipItemInfo.PlusAtk);
+            str += (itemInfo == null) ? "0:0" : string.Format("{0}:{1}", itemInfo.Id, itemInfo.PlusAtk);
         }
 
         return str;
@@ -300,22 +300,22 @@ public class EquipLoad : MonoBehaviour
     void TestEquipReplace()
     {
         // 先に装備
-        int index = -1;
+        int lastItemId = -1;
         // Empties the bag and remembers the id of the last item removed, then refills from the
         // entry after it in the database.
         while (0 < listItem.Count)
         {
-            index = listItem[0].Id;
+            lastItemId = listItem[0].Id;
             DropItem(0);
         }
 
         // テストデータを追加
         int i = 0;
-        if (index != -1)
+        if (lastItemId != -1)
         {
             foreach (var equip in _EquipStatus.listEquip)
             {
-                if (equip.EquipID == index)
+                if (equip.EquipID == lastItemId)
                 {
                     i++;
                     break;
@@ -498,20 +498,20 @@ public class EquipLoad : MonoBehaviour
             case EquipType.Weapon:
                 if (isTwoHandedWeapon(equipItemID))
                 {
-                    var bWeapon = isEmptyEquipSlot(EquipType.Weapon);
-                    var bShield = isEmptyEquipSlot(EquipType.Shield);
+                    var isWeaponEmpty = isEmptyEquipSlot(EquipType.Weapon);
+                    var isShieldEmpty = isEmptyEquipSlot(EquipType.Shield);
 
-                    if (bWeapon && bShield)
+                    if (isWeaponEmpty && isShieldEmpty)
                     {
                         SetEquipSlotItem(equipType, equipItemInfo);
                         ReplaceItem(index, replaceEquipItemInfo);
                     }
-                    else if (!bWeapon && bShield)
+                    else if (!isWeaponEmpty && isShieldEmpty)
                     {
                         SetEquipSlotItem(equipType, equipItemInfo);
                         ReplaceItem(index, replaceEquipItemInfo);
                     }
-                    else if (bWeapon && !bShield)
+                    else if (isWeaponEmpty && !isShieldEmpty)
                     {
                         SetEquipSlotItem(equipType, equipItemInfo);
                         replaceEquipItemInfo = RemoveEquipSlotItem(EquipType.Shield, false, true);
@@ -641,11 +641,11 @@ public class EquipLoad : MonoBehaviour
     // 1段階開放してみた版
     public void ShowCrystalTreasureBoxItem(int stageId)
     {
-        var type = stageDataStatus.GetData(stageId).ShopItemRareLv;
+        var stageRareLv = stageDataStatus.GetData(stageId).ShopItemRareLv;
 
         // Raises the stage rarity by one, capped at 5; an empty list at that rarity makes
         // Random.Range(0, 0) return 0 and the indexing throws.
-        var rareLv = Mathf.Min(type + 1, 5);
+        var rareLv = Mathf.Min(stageRareLv + 1, 5);
         List<EquipData> list = CreateTreasureItemListByRareLv(rareLv);
         var equipData = list[UnityEngine.Random.Range(0, list.Count)];
 
