@@ -178,9 +178,8 @@ public class CardManager : MonoBehaviour
         this.SetEnableCard( isEnable: false );
 
         // ページ更新  カード位置
-        GameObject GameManager = GameObject.FindGameObjectWithTag("GameManager");
-        CardAction _CardAction = GameManager.GetComponent<CardAction>();
-        _CardAction.Getcardposition();
+        GameObject gameManager = GameObject.FindGameObjectWithTag("GameManager");
+        gameManager.GetComponent<CardAction>().Getcardposition();
 
     }
 
@@ -558,9 +557,8 @@ public class CardManager : MonoBehaviour
         {
             BattleEvent.GetInstance().SkillMainText.text = GetSkillDescription(skillData);
         }
-        Image image = this.listCardImageRect[cardIndex];
         // A card's frame is hidden while the card is excluded from the skill.
-        image.enabled = !isDisable;
+        this.listCardImageRect[cardIndex].enabled = !isDisable;
 
         SoundManager.GetInstance().PlaySE(se);
     }
