@@ -1113,20 +1113,20 @@ public class BattleEvent : MonoBehaviour
     public float ShowAttackAnimation(CardStatus.Effect type)
     {
         float sec = 0;
-        SpriteAnimation a = null;
+        SpriteAnimation spriteAnimation = null;
         switch (type)
         {
             case CardStatus.Effect.Slash:
-                a = attackAnimeSlash;
+                spriteAnimation = attackAnimeSlash;
                 break;
             case CardStatus.Effect.Stab:
-                a = attackAnimeStab;
+                spriteAnimation = attackAnimeStab;
                 break;
             case CardStatus.Effect.Blow:
-                a = attackAnimeBlow;
+                spriteAnimation = attackAnimeBlow;
                 break;
             case CardStatus.Effect.Spell:
-                a = attackAnimeMagic;
+                spriteAnimation = attackAnimeMagic;
                 break;
             case CardStatus.Effect.Heal:
             case CardStatus.Effect.Guard:
@@ -1135,10 +1135,10 @@ public class BattleEvent : MonoBehaviour
 
         // This is Unity's object truth test: a null or destroyed animation yields 0 seconds, which
         // is what Heal and Guard return.
-        if (a)
+        if (spriteAnimation)
         {
-            a.PlayAnimation();
-            sec = a.GetAnimationSecond();
+            spriteAnimation.PlayAnimation();
+            sec = spriteAnimation.GetAnimationSecond();
         }
         return sec;
     }
