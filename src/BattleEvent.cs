@@ -583,7 +583,7 @@ public class BattleEvent : MonoBehaviour
             return;
         }
 
-        CardStatus.Effect Type = (CardStatus.Effect)selectedSkill.EffectType;
+        CardStatus.Effect effectType = (CardStatus.Effect)selectedSkill.EffectType;
 
         _NormalEvent.DisableInput();
         _NormalEvent.MainText.text = string.Empty;
@@ -597,9 +597,9 @@ public class BattleEvent : MonoBehaviour
         SkillOldType = selectedSkill.EffectType;
         // SkillOldType is stored before the effect is applied, so the next SkillCheck blocks this
         // same type.
-        _CardManager.UseSkill(Type);
+        _CardManager.UseSkill(effectType);
 
-        switch (Type)
+        switch (effectType)
         {
             case CardStatus.Effect.Slash:
             case CardStatus.Effect.Stab:
