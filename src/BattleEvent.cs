@@ -742,7 +742,7 @@ public class BattleEvent : MonoBehaviour
         // between 0 and 1 even after overheal or overkill.
         int currentHp = Mathf.Clamp(_MonsterData.Monsterhp, 0, maxHp);
 
-        EnemyGauge.GetComponent<Image>().fillAmount = (float)currentHp / (float)maxHp;
+        EnemyGauge.GetComponent<Image>().fillAmount = (float)currentHp / maxHp;
     }
 
     public void DeleteBattleImage()
@@ -782,7 +782,7 @@ public class BattleEvent : MonoBehaviour
     private void UpdateMonsterTurn()
     {
         uiUpdate.EnemyTurn(_MonsterData.Turn);
-        uiUpdate.EnemyLife((float)_MonsterData.Monsterhp / (float)_MonsterData.Monstermaxhp);
+        uiUpdate.EnemyLife((float)_MonsterData.Monsterhp / _MonsterData.Monstermaxhp);
     }
 
     /// <summary>
