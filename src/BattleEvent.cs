@@ -306,8 +306,7 @@ public class BattleEvent : MonoBehaviour
         // example, floor 3 in the second half gives 310–319.
         int baseId = floor * 100;
         int stageHalfOffset = isStageHalfBefore() ? 0 : 10;
-        int enemyId = baseId + stageHalfOffset + UnityEngine.Random.Range(0, 10);
-        return enemyId;
+        return baseId + stageHalfOffset + UnityEngine.Random.Range(0, 10);
     }
 
     private int getNormalEnemyIdForJapanStage()
@@ -341,8 +340,7 @@ public class BattleEvent : MonoBehaviour
 
         // Range on ints excludes its upper bound, hence to + 1; phase 1 yields 801–805. A phase
         // outside 1–5 leaves both bounds at 0 and always yields id 0.
-        int enemyId = UnityEngine.Random.Range(from, to + 1);
-        return enemyId;
+        return UnityEngine.Random.Range(from, to + 1);
     }
 
     private int getRareEnemyId(int floor)
@@ -565,8 +563,7 @@ public class BattleEvent : MonoBehaviour
             SkillUseButtonText.text = StringData.Get(Str.BE_BUTTON_USE_SKILL);
             SkillCancelButtonText.text = StringData.Get(Str.BE_BUTTON_USE_SKILL_CANCEL);
 
-            string mainMsg = _CardManager.GetSkillDescription(selectedSkill);
-            SkillMainText.text = mainMsg;
+            SkillMainText.text = _CardManager.GetSkillDescription(selectedSkill);
         }
     }
 
@@ -1572,8 +1569,7 @@ public class BattleEvent : MonoBehaviour
     {
         // Range(0,100) on ints yields 0–99. A rate of 100 therefore always hits and a rate of 0
         // never does.
-        int rand = UnityEngine.Random.Range(0, 100);
-        return (rand < percent);
+        return UnityEngine.Random.Range(0, 100) < percent;
     }
 
     public void StartPlayerDamageAnimation()
@@ -1968,8 +1964,7 @@ public class BattleEvent : MonoBehaviour
     private int GetStageHalfMeter()
     {
         var stageData = _StageDataStatus.GetData(playerData.StageNumber);
-        int length = stageData.Length;
-        return length / 2;
+        return stageData.Length / 2;
     }
 
     /// <summary>
