@@ -1458,9 +1458,7 @@ public class BattleEvent : MonoBehaviour
     {
         yield return new WaitForSeconds(wait);
 
-        bool isSkillEnable = SkillCheck();
-        string status = string.Empty;
-        string skill = string.Empty;
+        SkillCheck();
 
         string msg = string.Format(StringData.Get(Str.BE_FMT_MONSTER_WAITING), _MonsterData.MonsterName);
         bool isParalysys = false;
@@ -1985,7 +1983,6 @@ public class BattleEvent : MonoBehaviour
         if (playerData.isBadStatusForTurnDamage())
         {
 
-            float sec = 0;
             playerData.ChangeStatusByTurn();
             _PlayerStatus.ShowStatus(false);
 
