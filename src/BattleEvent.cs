@@ -2001,22 +2001,22 @@ public class BattleEvent : MonoBehaviour
                 return msg;
             }
 
-            string msg2 = string.Empty;
+            string damageMsg = string.Empty;
             if (playerData.IsPoison)
             {
                 // Poison uses max HP. For example, 200 × 0.1 = 20. Bleed uses current HP with a
                 // minimum of 1, so it can still finish off a low-HP player.
-                msg2 = AddDamageMessage(msg2, StringData.Get(Str.BE_STATUS_POISON), (int)(playerData.PlayerMaxHp * playerData.PoisonDamagePercent));
+                damageMsg = AddDamageMessage(damageMsg, StringData.Get(Str.BE_STATUS_POISON), (int)(playerData.PlayerMaxHp * playerData.PoisonDamagePercent));
             }
 
             if (playerData.IsBleed)
             {
-                msg2 = AddDamageMessage(msg2, StringData.Get(Str.BE_STATUS_BLEED), Mathf.Max(1, (int)(playerData.PlayerHp * playerData.BleedDamagePercent)));
+                damageMsg = AddDamageMessage(damageMsg, StringData.Get(Str.BE_STATUS_BLEED), Mathf.Max(1, (int)(playerData.PlayerHp * playerData.BleedDamagePercent)));
             }
 
-            if (msg2.Length > 0)
+            if (damageMsg.Length > 0)
             {
-                msg += Lib.GetStringWithColorTag(msg2, colorDamageBadStatus);
+                msg += Lib.GetStringWithColorTag(damageMsg, colorDamageBadStatus);
             }
         }
         return msg;
