@@ -196,12 +196,12 @@ public class CardUseCheck : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
         // Any drag movement puts the phase back to Stop and clears the reset flag.
         InitParam();
 
-        Vector2 a = new Vector2();
-        Vector2 b = new Vector2();
+        Vector2 prevLocalPoint = new Vector2();
+        Vector2 localPoint = new Vector2();
         var rectTransform = this.TargetTransform;
-        if(RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform,eventData.position- eventData.delta,eventData.pressEventCamera,out a)){
-            if(RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform,eventData.position,eventData.pressEventCamera,out b)){
-                anchoredPosition += b-a ;
+        if(RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform,eventData.position- eventData.delta,eventData.pressEventCamera,out prevLocalPoint)){
+            if(RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform,eventData.position,eventData.pressEventCamera,out localPoint)){
+                anchoredPosition += localPoint-prevLocalPoint ;
                 
                 // Adjusted to not go out of the field
                 if( anchoredPosition.x < cardManager.MinCardX )
