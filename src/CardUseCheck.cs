@@ -236,10 +236,9 @@ public class CardUseCheck : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
                 cardManager.SetCardColorInDrag(this.CardIndex, anchoredPosition);
 
                 draggingRectTransform.anchoredPosition = anchoredPosition;
-                GameObject tmpDraggingObject = this.draggingObject;
                 // The dummy sprite set in CreateDragObject is swapped for the card's real sprite
                 // once the card actually moves.
-                tmpDraggingObject.GetComponent<Image>().sprite = this.GetComponent<Image>().sprite;
+                this.draggingObject.GetComponent<Image>().sprite = this.GetComponent<Image>().sprite;
 
                 // The original card is hidden and the other cards are locked for as long as the
                 // copy is being dragged.
@@ -594,9 +593,7 @@ public class CardUseCheck : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
         float attrPower = playerStatus.equipLoad.GetAttributePower(battleEvent._MonsterData.MonsterAtt, battleEvent.AttackWeaponPlusRate, battleEvent.AttackOtherPlusRate);
         // Damage is floored at 1, so a hit always does some damage. Example: power 1.5, atk 100,
         // attribute rate 1.2 and def 50 give 180 - 50 = 130.
-        int damage = (int)Mathf.Max(1f, skillPower * atk * attrPower - def );
-
-        return damage;
+        return (int)Mathf.Max(1f, skillPower * atk * attrPower - def );
     }
 
     IEnumerator StartOverlap ( int baseCardIndex )
@@ -812,8 +809,6 @@ public class CardUseCheck : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
     private ExtraSkill GetExtraSkill()
     {
         CardStatus cardStatus = cardManager.GetCardStatus(CardIndex);
-        MonsterData md = battleEvent._MonsterData;
-        PlayerStatus ps = playerStatus;
 
         // Calculate whether to use extra skills.
         int nCalcPercentKill = (int)(GetSkillPercent(cardStatus, ExtraSkill.Kill) * 10f);
