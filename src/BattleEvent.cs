@@ -306,8 +306,7 @@ public class BattleEvent : MonoBehaviour
         // example, floor 3 in the second half gives 310–319.
         int baseId = floor * 100;
         int stageHalfOffset = isStageHalfBefore() ? 0 : 10;
-        int enemyId = baseId + stageHalfOffset + UnityEngine.Random.Range(0, 10);
-        return enemyId;
+        return baseId + stageHalfOffset + UnityEngine.Random.Range(0, 10);
     }
 
     private int getNormalEnemyIdForJapanStage()
@@ -341,8 +340,7 @@ public class BattleEvent : MonoBehaviour
 
         // Range on ints excludes its upper bound, hence to + 1; phase 1 yields 801–805. A phase
         // outside 1–5 leaves both bounds at 0 and always yields id 0.
-        int enemyId = UnityEngine.Random.Range(from, to + 1);
-        return enemyId;
+        return UnityEngine.Random.Range(from, to + 1);
     }
 
     private int getRareEnemyId(int floor)
@@ -565,8 +563,7 @@ public class BattleEvent : MonoBehaviour
             SkillUseButtonText.text = StringData.Get(Str.BE_BUTTON_USE_SKILL);
             SkillCancelButtonText.text = StringData.Get(Str.BE_BUTTON_USE_SKILL_CANCEL);
 
-            string mainMsg = _CardManager.GetSkillDescription(selectedSkill);
-            SkillMainText.text = mainMsg;
+            SkillMainText.text = _CardManager.GetSkillDescription(selectedSkill);
         }
     }
 
@@ -583,7 +580,7 @@ public class BattleEvent : MonoBehaviour
             return;
         }
 
-        CardStatus.Effect Type = (CardStatus.Effect)selectedSkill.EffectType;
+        CardStatus.Effect effectType = (CardStatus.Effect)selectedSkill.EffectType;
 
         _NormalEvent.DisableInput();
         _NormalEvent.MainText.text = string.Empty;
@@ -597,9 +594,9 @@ public class BattleEvent : MonoBehaviour
         SkillOldType = selectedSkill.EffectType;
         // SkillOldType is stored before the effect is applied, so the next SkillCheck blocks this
         // same type.
-        _CardManager.UseSkill(Type);
+        _CardManager.UseSkill(effectType);
 
-        switch (Type)
+        switch (effectType)
         {
             case CardStatus.Effect.Slash:
             case CardStatus.Effect.Stab:
@@ -742,7 +739,7 @@ public class BattleEvent : MonoBehaviour
         // between 0 and 1 even after overheal or overkill.
         int currentHp = Mathf.Clamp(_MonsterData.Monsterhp, 0, maxHp);
 
-        EnemyGauge.GetComponent<Image>().fillAmount = (float)currentHp / (float)maxHp;
+        EnemyGauge.GetComponent<Image>().fillAmount = (float)currentHp / maxHp;
     }
 
     public void DeleteBattleImage()
@@ -782,7 +779,7 @@ public class BattleEvent : MonoBehaviour
     private void UpdateMonsterTurn()
     {
         uiUpdate.EnemyTurn(_MonsterData.Turn);
-        uiUpdate.EnemyLife((float)_MonsterData.Monsterhp / (float)_MonsterData.Monstermaxhp);
+        uiUpdate.EnemyLife((float)_MonsterData.Monsterhp / _MonsterData.Monstermaxhp);
     }
 
     /// <summary>
@@ -1113,20 +1110,20 @@ public class BattleEvent : MonoBehaviour
     public float ShowAttackAnimation(CardStatus.Effect type)
     {
         float sec = 0;
-        SpriteAnimation a = null;
+        SpriteAnimation spriteAnimation = null;
         switch (type)
         {
             case CardStatus.Effect.Slash:
-                a = attackAnimeSlash;
+                spriteAnimation = attackAnimeSlash;
                 break;
             case CardStatus.Effect.Stab:
-                a = attackAnimeStab;
+                spriteAnimation = attackAnimeStab;
                 break;
             case CardStatus.Effect.Blow:
-                a = attackAnimeBlow;
+                spriteAnimation = attackAnimeBlow;
                 break;
             case CardStatus.Effect.Spell:
-                a = attackAnimeMagic;
+                spriteAnimation = attackAnimeMagic;
                 break;
             case CardStatus.Effect.Heal:
             case CardStatus.Effect.Guard:
@@ -1135,10 +1132,10 @@ public class BattleEvent : MonoBehaviour
 
         // This is Unity's object truth test: a null or destroyed animation yields 0 seconds, which
         // is what Heal and Guard return.
-        if (a)
+        if (spriteAnimation)
         {
-            a.PlayAnimation();
-            sec = a.GetAnimationSecond();
+            spriteAnimation.PlayAnimation();
+            sec = spriteAnimation.GetAnimationSecond();
         }
         return sec;
     }
@@ -1461,9 +1458,7 @@ public class BattleEvent : MonoBehaviour
     {
         yield return new WaitForSeconds(wait);
 
-        bool isSkillEnable = SkillCheck();
-        string status = string.Empty;
-        string skill = string.Empty;
+        SkillCheck();
 
         string msg = string.Format(StringData.Get(Str.BE_FMT_MONSTER_WAITING), _MonsterData.MonsterName);
         bool isParalysys = false;
@@ -1572,8 +1567,7 @@ public class BattleEvent : MonoBehaviour
     {
         // Range(0,100) on ints yields 0–99. A rate of 100 therefore always hits and a rate of 0
         // never does.
-        int rand = UnityEngine.Random.Range(0, 100);
-        return (rand < percent);
+        return UnityEngine.Random.Range(0, 100) < percent;
     }
 
     public void StartPlayerDamageAnimation()
@@ -1968,8 +1962,7 @@ public class BattleEvent : MonoBehaviour
     private int GetStageHalfMeter()
     {
         var stageData = _StageDataStatus.GetData(playerData.StageNumber);
-        int length = stageData.Length;
-        return length / 2;
+        return stageData.Length / 2;
     }
 
     /// <summary>
@@ -1990,7 +1983,6 @@ public class BattleEvent : MonoBehaviour
         if (playerData.isBadStatusForTurnDamage())
         {
 
-            float sec = 0;
             playerData.ChangeStatusByTurn();
             _PlayerStatus.ShowStatus(false);
 
@@ -2009,22 +2001,22 @@ public class BattleEvent : MonoBehaviour
                 return msg;
             }
 
-            string msg2 = string.Empty;
+            string damageMsg = string.Empty;
             if (playerData.IsPoison)
             {
                 // Poison uses max HP. For example, 200 × 0.1 = 20. Bleed uses current HP with a
                 // minimum of 1, so it can still finish off a low-HP player.
-                msg2 = AddDamageMessage(msg2, StringData.Get(Str.BE_STATUS_POISON), (int)(playerData.PlayerMaxHp * playerData.PoisonDamagePercent));
+                damageMsg = AddDamageMessage(damageMsg, StringData.Get(Str.BE_STATUS_POISON), (int)(playerData.PlayerMaxHp * playerData.PoisonDamagePercent));
             }
 
             if (playerData.IsBleed)
             {
-                msg2 = AddDamageMessage(msg2, StringData.Get(Str.BE_STATUS_BLEED), Mathf.Max(1, (int)(playerData.PlayerHp * playerData.BleedDamagePercent)));
+                damageMsg = AddDamageMessage(damageMsg, StringData.Get(Str.BE_STATUS_BLEED), Mathf.Max(1, (int)(playerData.PlayerHp * playerData.BleedDamagePercent)));
             }
 
-            if (msg2.Length > 0)
+            if (damageMsg.Length > 0)
             {
-                msg += Lib.GetStringWithColorTag(msg2, colorDamageBadStatus);
+                msg += Lib.GetStringWithColorTag(damageMsg, colorDamageBadStatus);
             }
         }
         return msg;
