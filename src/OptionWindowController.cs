@@ -96,10 +96,10 @@ public class OptionWindowController : MonoBehaviour
     private void InitWindow()
     {
         // プレイヤー名の限界文字数を決める
-        inputField.characterLimit = 6 + playerNameLengthPlus;
+        inputField.characterLimit = PlayerData.MaxPlayerNameLength + playerNameLengthPlus;
         // プレイヤー名入力 プレイヤー名文字数の説明
         textNameEntryDesc.text =
-            string.Format(StringData.Get(Str.OWC_FMT_MAX_LENGTH), 6);
+            string.Format(StringData.Get(Str.OWC_FMT_MAX_LENGTH), PlayerData.MaxPlayerNameLength);
 
         // オプションウィンドウ テキストデータを読み込んで表示させる
         textOptionText.text = StringData.Get(Str.OWC_TITLE);
@@ -549,9 +549,9 @@ public class OptionWindowController : MonoBehaviour
         string str = inputField.text;
         // Names longer than 6 characters are cut to the first 6. For example, "ABCDEFGHIJ" becomes
         // "ABCDEF". Shorter names pass through unchanged.
-        if (str.Length > 6)
+        if (str.Length > PlayerData.MaxPlayerNameLength)
         {
-            str = str.Substring(0, 6);
+            str = str.Substring(0, PlayerData.MaxPlayerNameLength);
         }
 
         // 入力フィールドにプレイヤー名を表示する
