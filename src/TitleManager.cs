@@ -131,10 +131,10 @@ public class TitleManager : MonoBehaviour {
         // URL
         PrivacyPolicyURL = StringData.Get(Str.TM_URL_PRIVACY_POLICY);
         // ニックネーム
-        inputField.characterLimit = 6 + playerNameLengthPlus;
+        inputField.characterLimit = PlayerData.MaxPlayerNameLength + playerNameLengthPlus;
         textNameEntryTitle.text = StringData.Get(Str.OWC_ENTER_NAME);
         // The 6 shown to the player must stay equal to the cut length in CutPlayerName.
-        textNameEntryDesc.text = string.Format(StringData.Get(Str.OWC_FMT_MAX_LENGTH), 6);   // 日本語・英語同じフォーマットでOK
+        textNameEntryDesc.text = string.Format(StringData.Get(Str.OWC_FMT_MAX_LENGTH), PlayerData.MaxPlayerNameLength);   // 日本語・英語同じフォーマットでOK
         textVersion.text = string.Format(StringData.Get(Str.TM_FMT_VERSION), Application.version);      // 日本語・英語同じフォーマットでOK
         textSelectLanguage.text = StringData.Get(Str.TM_LABEL_LANGUAGE);
         // ダイアログ
@@ -373,8 +373,8 @@ public class TitleManager : MonoBehaviour {
     private void CutPlayerName() {
         string name = inputField.text;
         // For example, "ABCDEFGHIJ" (10 characters) becomes "ABCDEF".
-        if (6 < name.Length) {
-            name = name.Substring(0, 6);
+        if (PlayerData.MaxPlayerNameLength < name.Length) {
+            name = name.Substring(0, PlayerData.MaxPlayerNameLength);
         }
         inputField.text = name;
         UpdateNameEntryButton();
