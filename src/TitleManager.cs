@@ -257,7 +257,7 @@ public class TitleManager : MonoBehaviour {
         soundManager.PlaySE(SoundManager.SE.ButtonPush);
         // Spawned under the title canvas with worldPositionStays false so it takes the canvas
         // layout; a new copy is created on every click.
-        GameObject tutorial = Instantiate(prefabTutorial, canvasTitle.transform, false);
+        Instantiate(prefabTutorial, canvasTitle.transform, false);
     }
 
     public void OnClickStory() {
@@ -400,17 +400,17 @@ public class TitleManager : MonoBehaviour {
     /// Every managed panel is switched on or off here; passing null hides them all. Ranking and
     /// NameEntry are not in this list and keep their own state.
     /// </summary>
-    private void ShowPanel(GameObject gameObject) {
-        FirstSelect.SetActive(FirstSelect == gameObject);
-        StageSelect.SetActive(StageSelect == gameObject);
-        Information.SetActive(Information == gameObject);
-        Story.SetActive(Story == gameObject);
-        Staff.SetActive(Staff == gameObject);
-        DataReset.SetActive(DataReset == gameObject);
-        BetaPlayerReset.SetActive(BetaPlayerReset == gameObject);
-        ChallengeJapanStage.SetActive(ChallengeJapanStage == gameObject);
-        ChallengeBlackKnight.SetActive(ChallengeBlackKnight == gameObject);
-        LanguageSetting.SetActive(LanguageSetting == gameObject);
+    private void ShowPanel(GameObject panel) {
+        FirstSelect.SetActive(FirstSelect == panel);
+        StageSelect.SetActive(StageSelect == panel);
+        Information.SetActive(Information == panel);
+        Story.SetActive(Story == panel);
+        Staff.SetActive(Staff == panel);
+        DataReset.SetActive(DataReset == panel);
+        BetaPlayerReset.SetActive(BetaPlayerReset == panel);
+        ChallengeJapanStage.SetActive(ChallengeJapanStage == panel);
+        ChallengeBlackKnight.SetActive(ChallengeBlackKnight == panel);
+        LanguageSetting.SetActive(LanguageSetting == panel);
     }
     #endregion
 
@@ -491,8 +491,8 @@ public class TitleManager : MonoBehaviour {
     public void OnClickChallengeJapanStage() {
         soundManager.PlaySE(SoundManager.SE.ButtonPush);
         // Whether this button is available depends on stage 8 being opened.
-        bool isOpenedBlackStage = playerData.IsStageOpened(8);
-        if (isOpenedBlackStage == false) {
+        bool isOpenedJapanStage = playerData.IsStageOpened(8);
+        if (isOpenedJapanStage == false) {
             ShowDialogNoReleaseJapanStage();
             return;
         }
