@@ -323,10 +323,10 @@ public class ClearWindowController : MonoBehaviour {
     }
 
     // メッセージとボタンのテキスト指定
-    private void SetMessageAndButtonText(string msg, string button1, string button2) {
+    private void SetMessageAndButtonText(string msg, string buttonLText, string buttonRText) {
         this.textMessage.text = msg;
-        this.textButtonL.text = button1;
-        this.textButtonR.text = button2;
+        this.textButtonL.text = buttonLText;
+        this.textButtonR.text = buttonRText;
     }
 
     // タイトルへ戻る
