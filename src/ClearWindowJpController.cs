@@ -246,7 +246,7 @@ public class ClearWindowJpController : MonoBehaviour {
         this.textBonus.text = string.Empty;
 
         // ウィンドウを表示した際の演出開始
-        StartCoroutine(this.ShowGameOverWindow());
+        StartCoroutine(this.ShowResultWindow());
     }
 
     // 結果の見出しの整形
@@ -269,7 +269,7 @@ public class ClearWindowJpController : MonoBehaviour {
     }
 
     // クリア画面の演出（一定間隔ごとにボーナスを足していく）
-    private IEnumerator ShowGameOverWindow() {
+    private IEnumerator ShowResultWindow() {
         // 画面ロック＋フェードアウト.
         _NormalEvent.DisableInput();
         fadeWindowController.FadeOut(this.fadeColorAlpha, this.intervalShowGameOver);
