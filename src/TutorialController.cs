@@ -574,15 +574,15 @@ public class TutorialController : MonoBehaviour
     /// <summary>
     /// Shows every lock overlay except the one passed in, so exactly one control area stays usable.
     /// </summary>
-    private void EnableObject(GameObject gameObject)
+    private void EnableObject(GameObject liftedLock)
     {
         TutorialLockPanel.SetActive(true);
-        CardLock.SetActive(CardLock != gameObject);
-        ItemLock.SetActive(ItemLock != gameObject);
-        StatusLock.SetActive(StatusLock != gameObject);
-        AdvanceLock.SetActive(AdvanceLock != gameObject);
-        WarpLock.SetActive(WarpLock != gameObject);
-        OptionLock.SetActive(OptionLock != gameObject);
+        CardLock.SetActive(CardLock != liftedLock);
+        ItemLock.SetActive(ItemLock != liftedLock);
+        StatusLock.SetActive(StatusLock != liftedLock);
+        AdvanceLock.SetActive(AdvanceLock != liftedLock);
+        WarpLock.SetActive(WarpLock != liftedLock);
+        OptionLock.SetActive(OptionLock != liftedLock);
     }
 
     public bool IsDisableAttack()
