@@ -546,16 +546,16 @@ public class OptionWindowController : MonoBehaviour
     void CutPlayerName()
     {
         // 文字数を規定以下になるかどうか切る
-        string str = inputField.text;
+        string playerName = inputField.text;
         // Names longer than 6 characters are cut to the first 6. For example, "ABCDEFGHIJ" becomes
         // "ABCDEF". Shorter names pass through unchanged.
-        if (str.Length > PlayerData.MaxPlayerNameLength)
+        if (playerName.Length > PlayerData.MaxPlayerNameLength)
         {
-            str = str.Substring(0, PlayerData.MaxPlayerNameLength);
+            playerName = playerName.Substring(0, PlayerData.MaxPlayerNameLength);
         }
 
         // 入力フィールドにプレイヤー名を表示する
-        inputField.text = str;
+        inputField.text = playerName;
 
         // 入力フィールドで文字が入力されているかどうかでボタンの表示を切り替える
         UpdateNameEntryButton();
