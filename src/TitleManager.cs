@@ -133,7 +133,6 @@ public class TitleManager : MonoBehaviour {
         // ニックネーム
         inputField.characterLimit = PlayerData.MaxPlayerNameLength + playerNameLengthPlus;
         textNameEntryTitle.text = StringData.Get(Str.OWC_ENTER_NAME);
-        // The 6 shown to the player must stay equal to the cut length in CutPlayerName.
         textNameEntryDesc.text = string.Format(StringData.Get(Str.OWC_FMT_MAX_LENGTH), PlayerData.MaxPlayerNameLength);   // 日本語・英語同じフォーマットでOK
         textVersion.text = string.Format(StringData.Get(Str.TM_FMT_VERSION), Application.version);      // 日本語・英語同じフォーマットでOK
         textSelectLanguage.text = StringData.Get(Str.TM_LABEL_LANGUAGE);
