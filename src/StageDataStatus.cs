@@ -14,7 +14,7 @@ public class StageDataStatus : MonoBehaviour
     /// <summary>
     /// ステージ情報のリスト
     /// </summary>
-    private List<StageData> listGrowthType = new List<StageData>();
+    private List<StageData> listStageData = new List<StageData>();
 
     //DataExcel保存先ファイル
     private string data_file = "Data/StageData";
@@ -38,7 +38,7 @@ public class StageDataStatus : MonoBehaviour
         //行数
         for (int i = 0; i < stageData.sheets[0].list.Count; i++)
         {
-            listGrowthType.Add(new StageData
+            listStageData.Add(new StageData
             {
                 Id = (int)stageData.sheets[0].list[i].Id,
                 NameJp = stageData.sheets[0].list[i].Name,
@@ -55,12 +55,12 @@ public class StageDataStatus : MonoBehaviour
             });
         }
         // Assumes the sheet has at least one row.
-        Debug.Log("ステージの名前_" + listGrowthType[0].Name);
+        Debug.Log("ステージの名前_" + listStageData[0].Name);
     }
     public StageData GetData(int id)
     {
         // Linear search by Id. Returns null for an unknown id; if Ids repeat, the first row wins.
-        foreach (StageData data in listGrowthType)
+        foreach (StageData data in listStageData)
         {
             if (data.Id == id)
             {
