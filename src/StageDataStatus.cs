@@ -40,15 +40,15 @@ public class StageDataStatus : MonoBehaviour
         {
             listStageData.Add(new StageData
             {
-                Id = (int)stageData.sheets[0].list[i].Id,
+                Id = stageData.sheets[0].list[i].Id,
                 NameJp = stageData.sheets[0].list[i].Name,
-                Length = (int)stageData.sheets[0].list[i].Length,
-                Boss1Length = (int)stageData.sheets[0].list[i].Boss1Length,
-                Boss2Length = (int)stageData.sheets[0].list[i].Boss2Length,
-                Boss3Length = (int)stageData.sheets[0].list[i].Boss3Length,
-                Boss4Length = (int)stageData.sheets[0].list[i].Boss4Length,
-                Boss5Length = (int)stageData.sheets[0].list[i].Boss5Length,
-                ShopItemRareLv = (int)stageData.sheets[0].list[i].ShopItemRareLv,
+                Length = stageData.sheets[0].list[i].Length,
+                Boss1Length = stageData.sheets[0].list[i].Boss1Length,
+                Boss2Length = stageData.sheets[0].list[i].Boss2Length,
+                Boss3Length = stageData.sheets[0].list[i].Boss3Length,
+                Boss4Length = stageData.sheets[0].list[i].Boss4Length,
+                Boss5Length = stageData.sheets[0].list[i].Boss5Length,
+                ShopItemRareLv = stageData.sheets[0].list[i].ShopItemRareLv,
                 NoEventMessageJp = stageData.sheets[0].list[i].NoEventMessage,
                 NameEn = stageData.sheets[0].list[i].NameEn,
                 NoEventMessageEn = stageData.sheets[0].list[i].NoEventMessageEn
