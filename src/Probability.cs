@@ -35,7 +35,7 @@ public static class Probability
         }
 
         // 小数点以下の桁数分の係数計算
-        int keisuu = (int)Mathf.Pow(10f, (float)keisuuLength);
+        int keisuu = (int)Mathf.Pow(10f, keisuuLength);
 
         // Random.Rangeの分母部 100 * 係数分
         int randomRange = 100 * keisuu;
@@ -60,7 +60,7 @@ public static class Probability
         var wrapDict = new Dictionary<T, float>();
         foreach (var pair in targetDict)
         {
-            wrapDict.Add(pair.Key, (float)pair.Value);
+            wrapDict.Add(pair.Key, pair.Value);
         }
 
         return DetermineFromDict(wrapDict);
@@ -86,7 +86,7 @@ public static class Probability
 
         foreach (var pair in targetDict)
         {
-            hitValue -= (float)pair.Value;
+            hitValue -= pair.Value;
             if (hitValue < 0.0f)
             {
                 return pair.Key;
