@@ -975,10 +975,10 @@ public class PlayerData : MonoBehaviour
 
             // After the snapshot, the four battle stats in memory drop to 5 (the defaults).
             // Nothing here saves that change.
-            this.playerAtk = 5;
-            this.playerDef = 5;
-            this.playerMag = 5;
-            this.playerAgi = 5;
+            this.playerAtk = DefaultAtk;
+            this.playerDef = DefaultDef;
+            this.playerMag = DefaultMag;
+            this.playerAgi = DefaultAgi;
         }
     }
 
