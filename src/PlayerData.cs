@@ -1244,9 +1244,9 @@ public class PlayerData : MonoBehaviour
     // 指定量Hp回復してHPを返す
     public int RecoveryHpByItem(int plusHp)
     {
-        int sub = this.PlayerHp;
+        int prevHp = this.PlayerHp;
         this.playerHp = Mathf.Min(this.PlayerHp + plusHp, this.PlayerMaxHp);
-        return this.PlayerHp - sub;
+        return this.PlayerHp - prevHp;
     }
 
     // 完全回復するメソッド
