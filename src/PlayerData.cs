@@ -1643,11 +1643,9 @@ public class PlayerData : MonoBehaviour
         float fineParam = Mathf.Round(param * 10);
         int intFineParam = (int)(fineParam * 10);
 
-        int maxStage = MaxStage;
         // The value subtracted here is MaxStage, which is 10, counted in hundredths. Changing
         // MaxStage changes how fast buffs wear off each turn.
-        param = Mathf.Max(0, intFineParam - maxStage) / 100f; 
-        return param;
+        return Mathf.Max(0, intFineParam - MaxStage) / 100f;
     }
 
     /// <summary>
