@@ -358,7 +358,7 @@ public class PlayerStatus : MonoBehaviour
         float skillUpPercentAvd = isBattle ? playerData.SkillUpPercentAvoid + 1f : 1.0f;
         // Stone applies StoneMinusPercent as a direct multiplier to attack, defence, magic, avoid
         // and trap avoid.
-        float stoneProbPercent = playerData.IsStone ? playerData.StoneMinusPercent : 1.0f;
+        float stoneMinusPercent = playerData.IsStone ? playerData.StoneMinusPercent : 1.0f;
 
         Equip_Atk = Rhand_Atk + Lhand_Atk + Head_Atk + Body_Atk + Acce01_Atk + Acce02_Atk;
         Equip_Def = Rhand_Def + Lhand_Def + Head_Def + Body_Def + Acce01_Def + Acce02_Def;
@@ -367,17 +367,17 @@ public class PlayerStatus : MonoBehaviour
 
         // Example: base 50, equipment 30, buff 0.25, no stone gives (80 * 1.25) = 100; the int
         // cast truncates and the result is clamped to 0..MaxTotalParam.
-        AtkTotal = Mathf.Clamp((int)((playerData.PlayerAtk + Equip_Atk) * skillUpPercentAtk * stoneProbPercent), 0, MaxTotalParam);
-        DefTotal = Mathf.Clamp((int)((playerData.PlayerDef + Equip_Def) * skillUpPercentDef * stoneProbPercent), 0, MaxTotalParam);
-        MagTotal = Mathf.Clamp((int)((playerData.PlayerMag + Equip_Mag) * skillUpPercentMag * stoneProbPercent), 0, MaxTotalParam);
+        AtkTotal = Mathf.Clamp((int)((playerData.PlayerAtk + Equip_Atk) * skillUpPercentAtk * stoneMinusPercent), 0, MaxTotalParam);
+        DefTotal = Mathf.Clamp((int)((playerData.PlayerDef + Equip_Def) * skillUpPercentDef * stoneMinusPercent), 0, MaxTotalParam);
+        MagTotal = Mathf.Clamp((int)((playerData.PlayerMag + Equip_Mag) * skillUpPercentMag * stoneMinusPercent), 0, MaxTotalParam);
         // Agility total gets neither buff, stone nor clamp; it feeds the avoid rates below.
         AgiTotal = playerData.PlayerAgi + Equip_Agi;
         // Example with defaults: agility 200 gives 5 + 200 * 0.1 = 25%, times the avoid buff and
         // stone, capped at 70.
-        AvoidRate = (int)Mathf.Clamp((avoidRateMin + AgiTotal * avoidCalcRate) * skillUpPercentAvd * stoneProbPercent, 0, avoidRateMax);
+        AvoidRate = (int)Mathf.Clamp((avoidRateMin + AgiTotal * avoidCalcRate) * skillUpPercentAvd * stoneMinusPercent, 0, avoidRateMax);
         // Trap avoid ignores the avoid buff; with defaults agility 200 gives 30 + 20 = 50%, capped
         // at 90.
-        TrapAvoidRate = (int)Mathf.Clamp((trapAvoidRateMin + AgiTotal * avoidCalcRate) * stoneProbPercent, 0, trapAvoidRateMax);
+        TrapAvoidRate = (int)Mathf.Clamp((trapAvoidRateMin + AgiTotal * avoidCalcRate) * stoneMinusPercent, 0, trapAvoidRateMax);
     }
 
     /// <summary>
