@@ -604,14 +604,14 @@ public class PlayerStatus : MonoBehaviour
         var paramStr = param.ToString();
 
         // プラス値の場合のみ+記号をつける
-        var displayStr = (param < 0) ? (string.Empty) : ("+");
+        var signStr = (param < 0) ? (string.Empty) : ("+");
 
         // 色
         var color =
             (param == 0) ? (colorTotalEquipParamNormal) :
             (param > 0) ? (colorTotalEquipParamPlus) : (colorTotalEquipParamMinus);
 
-        return Lib.GetStringWithColorTag(displayStr + paramStr, color);
+        return Lib.GetStringWithColorTag(signStr + paramStr, color);
     }
 
     /// <summary>
