@@ -650,10 +650,10 @@ public class PlayerStatus : MonoBehaviour
     /// The window turns colorHpWarning when HP is at or below percentHpWarning percent, e.g. 30 of
     /// 100 HP with the default 30 is warned.
     /// </summary>
-    public void SetMessageWindowColor(GameObject gameObject)
+    public void SetMessageWindowColor(GameObject messageWindow)
     {
         var mainMessageWindowImage =
-            gameObject.GetComponent<Image>();
+            messageWindow.GetComponent<Image>();
         if (mainMessageWindowImage != null)
         {
             var hpRatePercent =
