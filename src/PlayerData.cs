@@ -975,10 +975,10 @@ public class PlayerData : MonoBehaviour
 
             // After the snapshot, the four battle stats in memory drop to 5 (the defaults).
             // Nothing here saves that change.
-            this.playerAtk = 5;
-            this.playerDef = 5;
-            this.playerMag = 5;
-            this.playerAgi = 5;
+            this.playerAtk = DefaultAtk;
+            this.playerDef = DefaultDef;
+            this.playerMag = DefaultMag;
+            this.playerAgi = DefaultAgi;
         }
     }
 
@@ -1244,9 +1244,9 @@ public class PlayerData : MonoBehaviour
     // 指定量Hp回復してHPを返す
     public int RecoveryHpByItem(int plusHp)
     {
-        int sub = this.PlayerHp;
+        int prevHp = this.PlayerHp;
         this.playerHp = Mathf.Min(this.PlayerHp + plusHp, this.PlayerMaxHp);
-        return this.PlayerHp - sub;
+        return this.PlayerHp - prevHp;
     }
 
     // 完全回復するメソッド
@@ -1643,11 +1643,9 @@ public class PlayerData : MonoBehaviour
         float fineParam = Mathf.Round(param * 10);
         int intFineParam = (int)(fineParam * 10);
 
-        int maxStage = MaxStage;
         // The value subtracted here is MaxStage, which is 10, counted in hundredths. Changing
         // MaxStage changes how fast buffs wear off each turn.
-        param = Mathf.Max(0, intFineParam - maxStage) / 100f; 
-        return param;
+        return Mathf.Max(0, intFineParam - MaxStage) / 100f;
     }
 
     /// <summary>

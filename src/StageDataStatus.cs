@@ -14,7 +14,7 @@ public class StageDataStatus : MonoBehaviour
     /// <summary>
     /// ステージ情報のリスト
     /// </summary>
-    private List<StageData> listGrowthType = new List<StageData>();
+    private List<StageData> listStageData = new List<StageData>();
 
     //DataExcel保存先ファイル
     private string data_file = "Data/StageData";
@@ -38,29 +38,29 @@ public class StageDataStatus : MonoBehaviour
         //行数
         for (int i = 0; i < stageData.sheets[0].list.Count; i++)
         {
-            listGrowthType.Add(new StageData
+            listStageData.Add(new StageData
             {
-                Id = (int)stageData.sheets[0].list[i].Id,
+                Id = stageData.sheets[0].list[i].Id,
                 NameJp = stageData.sheets[0].list[i].Name,
-                Length = (int)stageData.sheets[0].list[i].Length,
-                Boss1Length = (int)stageData.sheets[0].list[i].Boss1Length,
-                Boss2Length = (int)stageData.sheets[0].list[i].Boss2Length,
-                Boss3Length = (int)stageData.sheets[0].list[i].Boss3Length,
-                Boss4Length = (int)stageData.sheets[0].list[i].Boss4Length,
-                Boss5Length = (int)stageData.sheets[0].list[i].Boss5Length,
-                ShopItemRareLv = (int)stageData.sheets[0].list[i].ShopItemRareLv,
+                Length = stageData.sheets[0].list[i].Length,
+                Boss1Length = stageData.sheets[0].list[i].Boss1Length,
+                Boss2Length = stageData.sheets[0].list[i].Boss2Length,
+                Boss3Length = stageData.sheets[0].list[i].Boss3Length,
+                Boss4Length = stageData.sheets[0].list[i].Boss4Length,
+                Boss5Length = stageData.sheets[0].list[i].Boss5Length,
+                ShopItemRareLv = stageData.sheets[0].list[i].ShopItemRareLv,
                 NoEventMessageJp = stageData.sheets[0].list[i].NoEventMessage,
                 NameEn = stageData.sheets[0].list[i].NameEn,
                 NoEventMessageEn = stageData.sheets[0].list[i].NoEventMessageEn
             });
         }
         // Assumes the sheet has at least one row.
-        Debug.Log("ステージの名前_" + listGrowthType[0].Name);
+        Debug.Log("ステージの名前_" + listStageData[0].Name);
     }
     public StageData GetData(int id)
     {
         // Linear search by Id. Returns null for an unknown id; if Ids repeat, the first row wins.
-        foreach (StageData data in listGrowthType)
+        foreach (StageData data in listStageData)
         {
             if (data.Id == id)
             {
