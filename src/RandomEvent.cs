@@ -255,7 +255,7 @@ public class RandomEvent : MonoBehaviour
                 DeadMan02.SetActive(true);
                 // The heal event always starts at healPhaseStart, whatever phase the previous heal
                 // ended in.
-                eventPhase = 0; // 開始.
+                eventPhase = healPhaseStart; // 開始.
                 break;
             case EventType.Chase:
                 _NormalEvent.SetMessage(StringData.Get(Str.RE_CHASE_START));
@@ -438,7 +438,7 @@ public class RandomEvent : MonoBehaviour
             case EventType.Heal:
                 // "No" in the price dialog still rests, but for free and without the guarantee.
                 // healPhaseInnHaveRisk leaves HealDecision to its 90% roll.
-                if (eventPhase == 1) // 問い合わせ段階.
+                if (eventPhase == healPhaseDialog) // 問い合わせ段階.
                 {
                     eventPhase = healPhaseInnHaveRisk; // 問い合わせありの宿屋.
 
@@ -513,7 +513,7 @@ public class RandomEvent : MonoBehaviour
         _eventType = RandomEvent.EventType.EventEnd;
         // Level 999 is the cap: at that level the roll is ignored and the potion always fails,
         // even though it was paid for.
-        if (Probability.DetectFromPercent(90) && playerData.PlayerLv < 999)
+        if (Probability.DetectFromPercent(90) && playerData.PlayerLv < PlayerData.PlayerLvMax)
         {
             playerData.LevelUpByItem();
             _NormalEvent.SetMessage(string.Format(StringData.Get(Str.RE_POWERUP_SUCCESS), playerData.PlayerName));
