@@ -376,8 +376,8 @@ public class NormalEvent : MonoBehaviour
     {
         bool isEventOk = false;
         int selectEventIndex = 0;
-        EventType _eventType = EventType.None;
-        RandomEvent.EventType _randomEventType = RandomEvent.EventType.Normal;
+        EventType eventType = EventType.None;
+        RandomEvent.EventType randomEventType = RandomEvent.EventType.Normal;
 
         bool isBossBattle = this._BattleEvent.IsBossBattle();
 
@@ -386,22 +386,22 @@ public class NormalEvent : MonoBehaviour
         {
 
             selectEventIndex = GetSelectEventIndex();
-            _eventType = GetEventTypeByIndex(selectEventIndex);
-            _randomEventType = GetRandomEventTypeByIndex(selectEventIndex);
+            eventType = GetEventTypeByIndex(selectEventIndex);
+            randomEventType = GetRandomEventTypeByIndex(selectEventIndex);
 
             // 前回と違うイベントが選択された場合
             if (selectEventIndex != oldEventIndex)
             {
 
                 isEventOk = true; // イベント発生
-                this.battleContinuingCount = _eventType == EventType.Battle ? 1 : 0;
+                this.battleContinuingCount = eventType == EventType.Battle ? 1 : 0;
 
             }
             else
             {
 
                 // 更に戦闘の場合は最大連続戦闘可能数を超えているかチェック
-                if (_eventType == EventType.Battle && (isBossBattle || this.battleContinuingCount < MaxBattleContinuingCount))
+                if (eventType == EventType.Battle && (isBossBattle || this.battleContinuingCount < MaxBattleContinuingCount))
                 {
 
                     this.battleContinuingCount++;
@@ -411,7 +411,7 @@ public class NormalEvent : MonoBehaviour
                 }
 
                 // そうでないならイベントは発生しない
-                _eventType = EventType.None;
+                eventType = EventType.None;
                 selectEventIndex = 0;
 
                 isEventOk = true;
@@ -458,7 +458,7 @@ public class NormalEvent : MonoBehaviour
         ShopWindow.SetActive(false);
         ToutchCancelPanel.SetActive(false);
 
-        switch (_eventType)
+        switch (eventType)
         {
 
             case EventType.Battle:
@@ -467,7 +467,7 @@ public class NormalEvent : MonoBehaviour
 
             case EventType.Random:
 
-                _RandomEvent.RandomEventRaise(_randomEventType);
+                _RandomEvent.RandomEventRaise(randomEventType);
                 break;
 
             case EventType.Shop:
