@@ -193,11 +193,10 @@ public class ShopEvent : MonoBehaviour
         int imageLine = 2;
         for (int i = 1; i <= max_count; i++)
         {
-            string itemName = string.Format("Item{0}_{1}", i, imageLine);
-            Transform imageTransform = ShopWindow.transform.Find(itemName);
+            Transform imageTransform = ShopWindow.transform.Find(string.Format("Item{0}_{1}", i, imageLine));
             // A missing child is skipped rather than reported, so the lists only hold the slots
             // that were found.
-            if ((bool)imageTransform)
+            if (imageTransform)
             {
                 GameObject itemWindowObject = imageTransform.gameObject;
                 listItemObject.Add(itemWindowObject);
@@ -213,9 +212,8 @@ public class ShopEvent : MonoBehaviour
         imageLine = 3;
         for (int i = 1; i <= max_count; i++)
         {
-            string itemName = string.Format("Equip{0}_{1}", i, imageLine);
-            Transform imageTransform = ShopWindow.transform.Find(itemName);
-            if ((bool)imageTransform)
+            Transform imageTransform = ShopWindow.transform.Find(string.Format("Equip{0}_{1}", i, imageLine));
+            if (imageTransform)
             {
                 GameObject itemWindowObject = imageTransform.gameObject;
                 listEquipObject.Add(itemWindowObject);
