@@ -67,7 +67,7 @@ public class ShopEvent : MonoBehaviour
     private List<GameObject> listEquipObject = new List<GameObject>();
     private List<Image> listEquipImage = new List<Image>();
     private List<EquipSelect> listEquipSelect = new List<EquipSelect>();
-    private List<EquipItemInfo> listEquipId = new List<EquipItemInfo>();
+    private List<EquipItemInfo> listEquipInfo = new List<EquipItemInfo>();
     private const string DUMMY_IMAGE_EQUIP = "Equip000";
 
     private PlayerData playerData;
@@ -289,7 +289,7 @@ public class ShopEvent : MonoBehaviour
             listEquip.Remove(d);
         }
 
-        listEquipId.Clear();
+        listEquipInfo.Clear();
         for (int i = 0; i < maxSellItem; ++i)
         {
             int listCount = listEquip.Count;
@@ -300,7 +300,7 @@ public class ShopEvent : MonoBehaviour
                 // Shop stock is built fresh from the base EquipData, with 0 as the second
                 // argument.
                 getItemInfo = new EquipItemInfo(data, 0);
-                listEquipId.Add(getItemInfo);
+                listEquipInfo.Add(getItemInfo);
                 listEquip.Remove(data);
             }
             listEquipSelect[i].ItemInfo = getItemInfo;
@@ -353,19 +353,19 @@ public class ShopEvent : MonoBehaviour
         for (int i = 0; i < listEquipObject.Count; ++i)
         {
             string imageName = DUMMY_IMAGE_EQUIP;
-            EquipItemInfo itemId = null;
-            if (listEquipId.Count > i)
+            EquipItemInfo itemInfo = null;
+            if (listEquipInfo.Count > i)
             {
-                itemId = listEquipId[i];
+                itemInfo = listEquipInfo[i];
                 // A null entry means the slot is sold or was never filled, and gets the "Equip000"
                 // image.
-                if (itemId != null)
+                if (itemInfo != null)
                 {
-                    EquipData data = equipLoad._EquipStatus.GetItemData(itemId.Id);
+                    EquipData data = equipLoad._EquipStatus.GetItemData(itemInfo.Id);
                     imageName = data.EquipImage;
                 }
             }
-            listEquipSelect[i].ItemInfo = itemId;
+            listEquipSelect[i].ItemInfo = itemInfo;
             listEquipSelect[i].ItemIndex = i;
             listEquipImage[i].sprite = Resources.Load<Sprite>(equipLoad.ImagePath + imageName);
         }
@@ -475,7 +475,7 @@ public class ShopEvent : MonoBehaviour
         // does not check gold again.
         EnableButton(playerData.GoldCount >= price);
     }
-    public void OnClickEquip(GameObject gameObject, EquipItemInfo itemId)
+    public void OnClickEquip(GameObject gameObject, EquipItemInfo itemInfo)
     {
         cursorObject.transform.localPosition = gameObject.transform.localPosition;
         cursorObject.SetActive(true);
@@ -484,7 +484,7 @@ public class ShopEvent : MonoBehaviour
         // The description uses the slot's own type, so a non-ItemSlot slot shows raw stats without
         // the equipped comparison.
         UpdateEquipDescription(equipSelect.ItemInfo.Id,equipSelect.SlotType);
-        int price = equipLoad._EquipStatus.GetItemData(itemId.Id).EquipPrice;
+        int price = equipLoad._EquipStatus.GetItemData(itemInfo.Id).EquipPrice;
         EnableButton(playerData.GoldCount >= price);
     }
     public void OnClickBuyItem()
@@ -523,7 +523,7 @@ public class ShopEvent : MonoBehaviour
             equipLoad.AddItem(equipSelect.ItemInfo);
             playerData.MinusGold(equipLoad._EquipStatus.GetItemData(equipSelect.ItemInfo.Id).EquipPrice);
             // Set to null in place for the same reason: the other slots keep their indices.
-            listEquipId[equipSelect.ItemIndex] = null;
+            listEquipInfo[equipSelect.ItemIndex] = null;
             listEquipSelect[equipSelect.ItemIndex].ItemInfo = null;
             UpdateItemList();
             ResetSelectCursor();
