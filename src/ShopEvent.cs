@@ -456,12 +456,12 @@ public class ShopEvent : MonoBehaviour
         ShopButton_LText.color = isEnable ? colorButtonTextNormal : colorButtonTextDisable;
     }
 
-    private string GetColorStringParameter(int plus,EquipSelect.Type type)
+    private string GetColorStringParameter(int difference,EquipSelect.Type type)
     {
         // Zero uses the equal colour, positives the plus colour and negatives the minus colour.
         // For example, -2 becomes "<color=#ff8080>-2</color>" with the default settings.
-        string colorName = (plus == 0) ? colorParamEqual : (plus > 0) ? colorParamPlus : colorParamMinus;
-        return string.Format("<color={0}>{1}</color>", colorName, plus.ToString());
+        string colorName = (difference == 0) ? colorParamEqual : (difference > 0) ? colorParamPlus : colorParamMinus;
+        return string.Format("<color={0}>{1}</color>", colorName, difference.ToString());
     }
     public void OnClickItem(GameObject gameObject, int itemId)
     {
