@@ -482,8 +482,8 @@ public class PlayerStatus : MonoBehaviour
 
         // Fill amount is a 0..1 ratio; a PlayerMaxHp or next-level experience of 0 would divide by
         // zero.
-        playerHpGauge.fillAmount = (float)playerData.PlayerHp / (float)playerData.PlayerMaxHp;
-        playerExpGauge.fillAmount = (float)playerData.PlayerExp / (float)playerData.GetNextExperienceByLevelUp();
+        playerHpGauge.fillAmount = (float)playerData.PlayerHp / playerData.PlayerMaxHp;
+        playerExpGauge.fillAmount = (float)playerData.PlayerExp / playerData.GetNextExperienceByLevelUp();
 
         ShowMeter();
 
@@ -583,7 +583,7 @@ public class PlayerStatus : MonoBehaviour
     {
         int sugorokuNumMax = _StageDataStatus.GetData(playerData.StageNumber).Length;
         int sugorokuNum = Mathf.Min(playerData.MeterCount, sugorokuNumMax);
-        MeterGauge.fillAmount = (float)sugorokuNum / (float)sugorokuNumMax;
+        MeterGauge.fillAmount = (float)sugorokuNum / sugorokuNumMax;
 
         // In the arena the number shown is 0, but the gauge above still uses the real count.
         if (playerData.IsInArena())
@@ -657,7 +657,7 @@ public class PlayerStatus : MonoBehaviour
         if (mainMessageWindowImage != null)
         {
             var hpRatePercent =
-                (float)playerData.PlayerHp / (float)playerData.PlayerMaxHp * 100f;
+                (float)playerData.PlayerHp / playerData.PlayerMaxHp * 100f;
             if (hpRatePercent > percentHpWarning)
             {
                 mainMessageWindowImage.color = Color.white;
