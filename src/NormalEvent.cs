@@ -227,8 +227,7 @@ public class NormalEvent : MonoBehaviour
 
     private bool isBossFadeExecute;
 
-    private bool isStopStartTextEffect;
-    // 最後に開始したテキストエフェクトの番号
+    // 最後に開始したテキストエフェクトの番号（新しいものが始まると前のものは中止される）
     private int textEffectId;
 
     public void ResetFirstNormalEventFlag(){
@@ -953,9 +952,8 @@ public class NormalEvent : MonoBehaviour
     /// <param name="text">出力先のテキスト</param>
     IEnumerator StartTextEffect(string msg, Text text)
     {
+        // 番号を進めて、動いているテキストエフェクトを中止させる
         int id = ++textEffectId;
-        //テキストエフェクトを中止するフラグを折る
-        isStopStartTextEffect = true;
         //テキストエフェクトが中止完了するまで一応待つ
         text.text = string.Empty;
         yield return new WaitForSeconds(0.05f);
@@ -965,8 +963,6 @@ public class NormalEvent : MonoBehaviour
             text.text = msg;
             yield break;
         }
-        // フラグを元に戻しておく
-        isStopStartTextEffect = false;
         int max = msg.Length;
         string data = string.Empty;
         bool isColorTag = false;
@@ -1018,7 +1014,7 @@ public class NormalEvent : MonoBehaviour
             }
             charNum = 0;
             yield return new WaitForSeconds(intervalTextEffect);
-            if (isStopStartTextEffect || id != textEffectId)
+            if (id != textEffectId)
             {
                 text.text = msg;
                 break;
